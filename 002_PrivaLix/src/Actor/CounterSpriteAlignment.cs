@@ -1,0 +1,12 @@
+namespace PrivaLix.Actor
+{
+	/// <summary>
+	/// Horizontal alignment choices for a counter sprite.
+	/// </summary>
+	public enum CounterSpriteAlignment
+	{
+		Left,
+		Center,
+		Right
+	}
+}

@@ -1,0 +1,11 @@
+namespace PrivaLix.Input
+{
+	/// <summary>
+	/// Selects which thumbstick a mapping reads.
+	/// </summary>
+	public enum InputThumbstick
+	{
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,22 @@
+using Microsoft.Xna.Framework;
+using PrivaLix.Actor;
+using PrivaLix.Effects;
+using PrivaLix.Misc;
+using PrivaLix.Sprite;
+using PrivaLix.State;
+using PrivaLix.Behavior;
+using PrivaLix.Asset;
+using RobotLegionLib.Sound;
+
+namespace RobotLegionLib.InGame
+{
+	/// <summary>
+	/// Enemy kinds; keep the order if values are stored or compared as numbers.
+	/// </summary>
+	public enum EnemyShipType
+	{
+		Fighter,
+		Destroyer,
+		Seeker,
+	}
+}
