@@ -8,13 +8,7 @@ using PrivaLix.Debug;
 using PrivaLix.Input;
 using PrivaLix.Scene;
 using RobotLegionLib;
-using RobotLegionLib.Item;
-using RobotLegionLib.Battle;
-using RobotLegionLib.Profile;
-using RobotLegionLib.Achievement;
 using RobotLegionLib.Sound;
-using RobotLegionLib.Job;
-using RobotLegionLib.Object;
 using RobotLegionLib.Scene;
 using Microsoft.Xna.Framework.GamerServices;
 

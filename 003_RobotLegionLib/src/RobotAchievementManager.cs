@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using PrivaLix.Signal;
 using PrivaLix.Asset;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;

@@ -5,8 +5,6 @@ using RobotLegionLib.InGame;
 using PrivaLix.Misc;
 using PrivaLix.Achievements;
 using PrivaLix.Asset;
-using PrivaLix.Matrix;
-using PrivaLix.ParticleSystem;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 

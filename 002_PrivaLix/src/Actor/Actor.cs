@@ -318,7 +318,7 @@ namespace PrivaLix.Actor
         private ActorStateFuncs FindAndCacheStateDelegates(ActorState value)
         {
             ActorStateFuncs stateFuncs;
-            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
+            System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static;
 
             // E.g. StateName "Walk" binds Update_Walk(float). A public method with that name but a
             // different signature makes CreateDelegate throw.

@@ -120,9 +120,6 @@ namespace PrivaLix.Asset
 
         private void DoWork()
         {
-            Thread t = Thread.CurrentThread;
-            t.SetProcessorAffinity(LOADING_THREAD_AFFINITY);
-
             while (true)
             {
                 DoLoad();

@@ -80,6 +80,8 @@ namespace PrivaLix.Collision
         
         List<PhysicsBodyActivationRequest> _bodyActivationRequests;
 
+        public World World { get { return _world; } }
+
         /// <summary>
         /// Registers itself as the world's contact listener, so contact callbacks fire during Step
         /// on the background thread and only append to the buffers.
@@ -136,8 +138,6 @@ namespace PrivaLix.Collision
 
         void BackgroundThreadUpdate()
         {
-            // This processor-affinity call is specific to the .NET Compact Framework on Xbox 360.
-            System.Threading.Thread.CurrentThread.SetProcessorAffinity(BOX2D_THREAD_AFFINITY);
             while (true)
             {
                 _updateStart.WaitOne();
@@ -253,6 +253,23 @@ namespace PrivaLix.Collision
             _configureFixtureDelegate = null;
 
             return body;
+        }
+
+        /// <summary>
+        /// Makes the body and hands back its fixture, for actors that set its filter and keep it.
+        /// </summary>
+        public Fixture CreateBodyFromSprite(SpriteRenderingData spriteData, Vector2 bodyOffset, Vector2 bodyScale, BodyType bodyType)
+        {
+            Fixture fixture = null;
+            CreateBodyFromSprite(spriteData, bodyOffset, bodyScale, bodyType, createdFixture => fixture = createdFixture);
+            return fixture;
+        }
+
+        public Fixture CreateCircularBodyFromSprite(SpriteRenderingData spriteData, Vector2 bodyOffset, Vector2 bodyScale, BodyType bodyType)
+        {
+            Fixture fixture = null;
+            CreateCircularBodyFromSprite(spriteData, bodyOffset, bodyScale, bodyType, createdFixture => fixture = createdFixture);
+            return fixture;
         }
 
         public PhysicsBody CreateCircularBodyFromSprite(SpriteRenderingData spriteData, Vector2 bodyOffset, Vector2 bodyScale, BodyType bodyType, ConfigureFixtureDelegate configureFixtureDelegate)

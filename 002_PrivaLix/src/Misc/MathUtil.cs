@@ -3,16 +3,18 @@ using System;
 
 namespace PrivaLix.Misc
 {
-    public class MathUtil
+    public static class MathUtil
     {
-        public static float Vector2ToRadians(Vector2 inVector)
+        public const float TWO_PI = MathHelper.TwoPi;
+
+        public static float Vector2ToRadians(this Vector2 inVector)
         {
             // Result is in radians from -pi to pi, measured from the positive X axis; a zero
             // vector gives 0.
             return (float)Math.Atan2((double)inVector.Y, (double)inVector.X);
         }
 
-        public static Vector2 RotateVector2(Vector2 sourceVector, float radians)
+        public static Vector2 RotateVector2(this Vector2 sourceVector, float radians)
         {
             float cosRotation = (float)Math.Cos(radians);
             float sinRotation = (float)Math.Sin(radians);

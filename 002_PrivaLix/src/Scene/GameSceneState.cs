@@ -11,6 +11,9 @@ namespace PrivaLix.Scene
 		Activating,
 		Activated,
 		Deactivating,
-		Unloading
+		Unloading,
+		// The names the game's scene sets use: a foreground scene is active, a background one only loaded.
+		Foreground = Activated,
+		Background = Loaded
 	}
 }

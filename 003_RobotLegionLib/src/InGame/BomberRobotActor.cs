@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using PrivaLix;
 using PrivaLix.Asset;
-using PrivaLix.Drawing;
 using PrivaLix.Misc;
 
 namespace RobotLegionLib.InGame

@@ -8,7 +8,6 @@ using PrivaLix.Misc;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using PrivaLix.Collision;
-using PrivaLix.ParticleSystem;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

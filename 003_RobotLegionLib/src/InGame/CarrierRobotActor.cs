@@ -6,7 +6,6 @@ using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using PrivaLix.Collision;
 using PrivaLix.Misc;
-using PrivaLix.Sequence;
 using PrivaLix.Input;
 using PrivaLix.Asset;
 

@@ -1,10 +1,7 @@
 using Microsoft.Xna.Framework;
 using PrivaLix.Actor;
-using PrivaLix.Effects;
 using PrivaLix.Misc;
 using PrivaLix.Sprite;
-using PrivaLix.State;
-using PrivaLix.Behavior;
 using PrivaLix.Asset;
 using RobotLegionLib.Sound;
 

@@ -11,8 +11,6 @@ using Microsoft.Xna.Framework.Storage;
 
 using PrivaLix.Asset;
 using PrivaLix.Misc;
-using PrivaLix.Drawing;
-using PrivaLix.Physics;
 using PrivaLix.Input;
 using PrivaLix.Actor;
 

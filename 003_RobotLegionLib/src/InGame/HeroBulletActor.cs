@@ -5,7 +5,6 @@ using PrivaLix.Asset;
 using PrivaLix.Sprite;
 using PrivaLix.Misc;
 using PrivaLix.Spatial;
-using PrivaLix.Internal;
 using Microsoft.Xna.Framework;
 using RobotLegionLib.Sound;
 #endregion

@@ -9,7 +9,6 @@ using PrivaLix.Debug;
 using PrivaLix.Misc;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
-using RobotLegionLib.Misc;
 
 namespace RobotLegionLib.InGame
 {

@@ -4,9 +4,7 @@ using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Asset;
-using PrivaLix.Event;
 using PrivaLix.Misc;
-using PrivaLix.Sequence;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 

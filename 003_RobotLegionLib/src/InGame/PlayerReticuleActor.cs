@@ -1,5 +1,4 @@
 using PrivaLix.Actor;
-using PrivaLix.Atom;
 using PrivaLix.Asset;
 using PrivaLix.Collision;
 using PrivaLix.Spatial;

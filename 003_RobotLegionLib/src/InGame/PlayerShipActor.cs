@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Asset;
-using PrivaLix.State;
 using PrivaLix.Sprite;
 using PrivaLix.Misc;
 using PrivaLix.Input;

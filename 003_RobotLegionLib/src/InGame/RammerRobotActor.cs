@@ -7,9 +7,7 @@ using PrivaLix.Misc;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using PrivaLix.Scene;
-using PrivaLix.Rendering;
 using PrivaLix.Asset;
-using PrivaLix.Utilities;
 
 namespace RobotLegionLib.InGame
 {

@@ -4,7 +4,6 @@ using PrivaLix.Misc;
 using PrivaLix.Asset;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
-using PrivaLix.Particle;
 using RobotLegionLib.Sound;
 using PrivaLix.Actor;
 using PrivaLix;

@@ -6,9 +6,7 @@ using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Asset;
-using PrivaLix.Internal;
 using PrivaLix.Misc;
-using PrivaLix.RectTexturePack;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 #endregion

@@ -11,8 +11,6 @@ using PrivaLix.Sprite;
 using PrivaLix.Spatial;
 using PrivaLix.Asset;
 using PrivaLix;
-using PrivaLix.Particle;
-using PrivaLix.CoreSystems;
 using PrivaLix.Actor;
 #endregion
 

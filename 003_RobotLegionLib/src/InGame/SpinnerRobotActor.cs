@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Storage;
 using PrivaLix.Actor;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
-using PrivaLix.Relationship;
 using PrivaLix.Misc;
 using PrivaLix.Asset;
 using PrivaLix;

@@ -5,7 +5,6 @@ using PrivaLix.Asset;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using PrivaLix.Collision;
-using PrivaLix.ParticleSystem;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;

@@ -4,7 +4,6 @@ using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Menu;
 using PrivaLix.Asset;
-using PrivaLix.Serialization;
 
 using RobotLegionLib.Sound;
 

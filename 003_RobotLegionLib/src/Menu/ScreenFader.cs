@@ -1,7 +1,6 @@
 using PrivaLix;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
-using PrivaLix.Matrix;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -8,11 +8,7 @@ using PrivaLix.Misc;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 
-using RobotLegionLib.Actor;
-using RobotLegionLib.Campaign;
-using RobotLegionLib.Misc;
 using RobotLegionLib.Sound;
-using RobotLegionLib.View;
 
 namespace RobotLegionLib.Scene
 {

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
 using PrivaLix.Scene;
-using PrivaLix.Rendering;
 using PrivaLix.Sprite;
 using PrivaLix.Spatial;
 

@@ -3,9 +3,7 @@ using PrivaLix.Menu;
 using PrivaLix.Asset;
 using PrivaLix.Sprite;
 using PrivaLix.Spatial;
-using PrivaLix.Menu.Element;
 using PrivaLix;
-using PrivaLix.Matrix;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 

@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using PrivaLix;
 using PrivaLix.Scene;
-using PrivaLix.Rendering;
 
 namespace RobotLegionLib.Scene
 {

@@ -9,7 +9,6 @@ using Microsoft.Xna.Framework;
 using RobotLegionLib.Scene;
 using RobotLegionLib.Sound;
 using RobotLegionLib.Menu;
-using PrivaLix.Screen;
 using PrivaLix.Asset;
 using PrivaLix.Misc;
 using PrivaLix.Spatial;

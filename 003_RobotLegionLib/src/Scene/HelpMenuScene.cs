@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
 using PrivaLix.Misc;
 using PrivaLix.Scene;
-using PrivaLix.Scene.Baked;
 using RobotLegionLib.Sound;
 
 namespace RobotLegionLib.Scene

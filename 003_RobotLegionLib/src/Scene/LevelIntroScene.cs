@@ -11,7 +11,6 @@ using PrivaLix.Actor;
 using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using PrivaLix.Misc;
-using PrivaLix.CoreSystems;
 using PrivaLix;
 using RobotLegionLib;
 #endregion

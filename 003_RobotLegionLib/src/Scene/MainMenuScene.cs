@@ -12,7 +12,6 @@ using PrivaLix.Misc;
 using PrivaLix.Scene;
 using PrivaLix.Menu;
 using RobotLegionLib.InGame;
-using RobotLegionLib.Item;
 #endregion
 
 namespace RobotLegionLib.Scene

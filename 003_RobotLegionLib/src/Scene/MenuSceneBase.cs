@@ -18,7 +18,6 @@ using PrivaLix.Scene;
 using PrivaLix.Sprite;
 using PrivaLix.Spatial;
 using PrivaLix.Menu;
-using PrivaLix.Serialization;
 using PrivaLix.Debug;
 
 namespace RobotLegionLib.Scene

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.Xna.Framework;
 using PrivaLix;
 using PrivaLix.Actor;
-using PrivaLix.Graphics;
 using PrivaLix.Sprite;
 using PrivaLix.Menu;
 using PrivaLix.Input;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
 using PrivaLix.Input;
 using PrivaLix.Actor;
-using PrivaLix.Graphics;
 using PrivaLix.Sprite;
 
 using RobotLegionLib.InGame;

@@ -6,7 +6,6 @@ using PrivaLix.Actor;
 using PrivaLix.Scene;
 using PrivaLix.Sprite;
 using PrivaLix.Spatial;
-using PrivaLix.Sequence;
 using System.Collections.Generic;
 
 using RobotLegionLib.Sound;
