@@ -77,10 +77,10 @@ namespace Itano
             SoundSystem.Initialize();
 
             // reset the globals
-            ItanoGlobals.Initialize(trialModeCounter);
+            RobotGlobals.Initialize(trialModeCounter);
             // The video file is reset to an empty name right after the globals are set up, so a
             // later scene must set it before anything plays.
-            ItanoGlobals.SetVideoFile("");
+            RobotGlobals.SetVideoFile("");
 
             // set up game scenes
             SetupGameScenes();
@@ -95,15 +95,16 @@ namespace Itano
         private void SetupGameScenes()
         {
             // create global scene first
-            ItanoGlobals.GlobalScene = new GlobalScene();
+            RobotGlobals.GlobalScene = new GlobalScene();
             // The scene manager belongs to the engine component added in the constructor, so this
             // must run after base.Initialize has initialized that component.
             GameSceneManager sceneManager = BriririoEngineComponent.Instance.SceneManager;
             // Every scene set below lists "Global" as a foreground scene, so it is registered
             // first and stays in front under every state.
-            sceneManager.RegisterScene("Global", ItanoGlobals.GlobalScene);
+            sceneManager.RegisterScene("Global", RobotGlobals.GlobalScene);
 
             // create scenes individually
+            sceneManager.RegisterScene("Logo", new CompanyLogoScene());
             sceneManager.RegisterScene("Title", new TitleScene());
             // Each name registered here is the key used by DefineSceneState below; a scene set
             // that names an unregistered key would have nothing to show.
@@ -133,19 +134,22 @@ namespace Itano
             sceneManager.RegisterScene("RetryLevel", new NextLevelScene(false));
 
             // confirm menus
-            sceneManager.RegisterScene("ConfirmExit", new ConfirmationMenuScene(ConfirmationMenuType.ExitGame));
+            sceneManager.RegisterScene("ConfirmExit", new ConfirmationMenuScene(ConfirmationMenuType.Exit));
             // All confirmation dialogs share one scene type; the ConfirmationMenuType chooses what
             // each one asks and does.
             sceneManager.RegisterScene("ConfirmNewGame", new ConfirmationMenuScene(ConfirmationMenuType.NewGame));
             sceneManager.RegisterScene("ConfirmRestartStage", new ConfirmationMenuScene(ConfirmationMenuType.RestartStage));
             sceneManager.RegisterScene("ConfirmExitStage", new ConfirmationMenuScene(ConfirmationMenuType.ExitStage));
-            sceneManager.RegisterScene("ConfirmGotoTitle", new ConfirmationMenuScene(ConfirmationMenuType.ToTitle));
+            sceneManager.RegisterScene("ConfirmGotoTitle", new ConfirmationMenuScene(ConfirmationMenuType.GotoTitle));
             sceneManager.RegisterScene("ConfirmCancelOptions", new ConfirmationMenuScene(ConfirmationMenuType.CancelOptions));
             sceneManager.RegisterScene("ConfirmPurchaseGame", new ConfirmationMenuScene(ConfirmationMenuType.PurchaseGame));
             sceneManager.RegisterScene("ConfirmError", new ConfirmationMenuScene(ConfirmationMenuType.Error));
 
             // startup scene set - this takes us to title, with transitions
             sceneManager.DefineSceneState("Startup", "Global", GameSceneState.Foreground);
+            // logo scene set - the global scene goes here once it is up, and the logo on to title
+            sceneManager.DefineSceneState("Logo", "Global", GameSceneState.Foreground);
+            sceneManager.DefineSceneState("Logo", "Logo", GameSceneState.Foreground);
             // Under "Title" the title menu is already present as a background scene, so the move
             // to "TitleMenu" only swaps which of the two is in front.
             sceneManager.DefineSceneState("Title", "Global", GameSceneState.Foreground);
@@ -402,22 +406,22 @@ namespace Itano
             base.Update(gameTime);
 
             // update globals
-            ItanoGlobals.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
+            RobotGlobals.Update((float)gameTime.ElapsedGameTime.TotalSeconds);
 
             // update the sound system
             SoundSystem.Update();
 
             // trial mode purchase check
             if (CurrentProfileHandler.IsTrialMode() &&
-                ItanoGlobals.MainControllerIndex != -1 &&
-                BriririoEngineComponent.Instance.InputMap.IsButtonPressed(ItanoGlobals.MainControllerIndex, "MenuPurchase") &&
+                RobotGlobals.MainControllerIndex != -1 &&
+                BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "MenuPurchase") &&
                 CurrentProfileHandler.IsAbleToBuy())
             {
                 // prompt us to purchase
                 CurrentProfileHandler.AttemptPurchase();
 
                 // Removes item after buy.
-                ItanoGlobals.GlobalScene.ButtonGuide.UpdateButtonLayoutForceHideBuy();
+                RobotGlobals.GlobalScene.ButtonGuide.UpdateButtonLayoutForceHideBuy();
             }
         }
 
@@ -437,7 +441,7 @@ namespace Itano
         /// <summary>
         /// Occurs when the game is exiting.
         /// </summary>
-        protected override void OnExiting(object sender, EventArgs args)
+        protected override void OnExiting(object sender, ExitingEventArgs args)
         {
             base.OnExiting(sender, args);
         }

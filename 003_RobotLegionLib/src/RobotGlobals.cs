@@ -18,7 +18,7 @@ using Microsoft.Xna.Framework.Content;
 namespace RobotLegionLib
 {
     /// <summary>
-    /// Game-wide objects, such as the font cache, profile handler and video player, are available in this class. Also important variables,
+    /// Game-wide objects, such as the font cache and profile handler, are available in this class. Also important variables,
     /// like the random number generator.
     /// This also serves as a central toolbox of important functions.
     /// </summary>
@@ -39,17 +39,8 @@ namespace RobotLegionLib
 
             ResetMainControllerIndex();
 
-            _videoFilename = "";
-            _videoPlayer = new VideoPlayer();
-
             _profileHandler = new CurrentProfileHandler(trialModeCounter);
             _achievementManager = new RobotAchievementManager();
-
-            // A background thread does not keep the process alive on exit; the loop never ends on
-            // its own.
-            _videoThread = new Thread(UpdateVideo);
-            _videoThread.IsBackground = true;
-            _videoThread.Start();
 
             _lowFrequencyMotor = 0;
             _highFrequencyMotor = 0;
@@ -169,14 +160,6 @@ namespace RobotLegionLib
         }
 
         /// <summary>
-        /// The video player controller.
-        /// </summary>
-        static public VideoPlayer VideoPlayer
-        {
-            get { return _videoPlayer; }
-        }
-
-        /// <summary>
         /// The achievement manager controller.
         /// </summary>
         static public RobotAchievementManager Achievements
@@ -215,23 +198,23 @@ namespace RobotLegionLib
         }
 
         /// <summary>
-        /// Indicate to the engine to START showing the video bg in the menu system.
+        /// Indicate to the engine to START showing the menu background.
         /// </summary>
         static public void EnterMenus()
         {
             // Guarded so repeated calls do not add the background sprites to the HUD twice.
             if (_bgSprite == null && _scanlineSprite == null)
             {
-                // Depths 0.95 and 0.94 place the scanlines just above the video, both behind other
-                // HUD items.
-                _bgSprite = CreateHudSprite(SpatialItemType.StaticUnderlay, "VideoTexture", Vector2.Zero, 0.95f);
-                _scanlineSprite = CreateHudSprite(SpatialItemType.StaticUnderlay, "ScanLines", Vector2.Zero, 0.94f);
+                // Depths 0.95 and 0.94 place the scanlines just above the background, both behind
+                // other HUD items.
+                _bgSprite = CreateHudSprite(SpatialItemType.Static, "TitleBG", Vector2.Zero, 0.95f);
+                _scanlineSprite = CreateHudSprite(SpatialItemType.Static, "ScanLines", Vector2.Zero, 0.94f);
             }
 
         }
 
         /// <summary>
-        /// Indicate to the engine to STOP showing the video bg in the menu system.
+        /// Indicate to the engine to STOP showing the menu background.
         /// </summary>
         static public void ExitMenus()
         {
@@ -243,39 +226,12 @@ namespace RobotLegionLib
         }
 
         /// <summary>
-        /// Change the video file being played (if any). Specify a blank string to turn the player off.
+        /// The platform has no video playback, so no video plays; the menus show the "TitleBG"
+        /// texture instead (see EnterMenus).
         /// </summary>
         /// <param name="videoFilename">The filename of the video to play.</param>
         static public void SetVideoFile(string videoFilename)
         {
-            // Setting the same filename again is ignored, so the video is not restarted.
-            if (videoFilename != _videoFilename)
-            {
-                _videoFilename = videoFilename;
-                if (_videoFilename != "")
-                {
-                    Video newVideo = BriririoEngineComponent.Instance.Game.Content.Load<Video>(_videoFilename);
-
-                    _videoPlayer.Play(newVideo);
-                    // Muted and looped so the menu background plays silently and endlessly.
-                    _videoPlayer.IsMuted = true;
-                    _videoPlayer.IsLooped = true;
-
-                    // The player's current texture is registered as "VideoTexture" so EnterMenus
-                    // can build the background sprite from it.
-                    BriririoEngineComponent.Instance.TextureLibrary.AddTextureRegion("VideoTexture", _videoPlayer.GetTexture());
-                    _videoTexture = BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("VideoTexture");
-
-                    _videoFile = newVideo;
-                }
-                else
-                {
-                    // An empty name stops texture polling in the video thread; the player itself
-                    // is not stopped here.
-                    _videoFile = null;
-                    
-                }
-            }
         }
 
         static public SpriteRenderingData CreateHudSprite(SpatialItemType itemType, string textureLabel, Vector2 spritePos, float depth)
@@ -289,29 +245,7 @@ namespace RobotLegionLib
         static public void Update(float deltaSeconds)
         {
             _profileHandler.Update();
-            // Update reads _videoTexture, which exists only after a non-empty SetVideoFile, so a
-            // video must be set before the first Update.
-            _videoTexture.Texture = _VideoTexture;
             UpdateVibration(deltaSeconds);
-        }
-
-        static private void UpdateVideo()
-        {
-            // Pins the video loop to hardware thread 4 so its busy loop stays off the thread the
-            // game updates on.
-            Thread.CurrentThread.SetProcessorAffinity(new int[] { VIDEO_THREAD_AFFINITY });
-
-            while (true)
-            {
-                if (_videoFile != null)
-                {
-                    _VideoTexture = _videoPlayer.GetTexture();
-                }
-
-                // Sleep(0) yields the rest of the slice to other threads; with no video the loop
-                // still spins.
-                Thread.Sleep(0);
-            }
         }
 
         static public void StartVibration(InGameVibrationType vibrationType)
@@ -346,7 +280,6 @@ namespace RobotLegionLib
             GamePad.SetVibration(MainPlayerIndex, _lowFrequencyMotor, _highFrequencyMotor);
         }
 
-        private const int VIDEO_THREAD_AFFINITY = 4;
         private const float VIBRATION_DEGRADE_SPEED = 1.0f;
 
         private static int _mainControllerIndex;
@@ -357,14 +290,8 @@ namespace RobotLegionLib
 
         private static CurrentProfileHandler _profileHandler;
 
-        private static string _videoFilename;
-        private static Video _videoFile;
-        private static VideoPlayer _videoPlayer;
-        private static TextureRegion _videoTexture;
         private static SpriteRenderingData _bgSprite;
         private static SpriteRenderingData _scanlineSprite;
-        private static Thread _videoThread;
-        private static Texture2D _VideoTexture;
         private static RobotFontCache _fontCache;
 
         private static float _lowFrequencyMotor;

@@ -58,7 +58,7 @@ namespace RobotLegionLib
             int stageIndex = 0;
             for (stageIndex = 0; stageIndex < StageVictory.Length; stageIndex++)
             {
-                if (StageVictory[stageIndex] == StageVictoryType.Defeat) { break; }
+                if (StageVictory[stageIndex] == StageVictoryType.None) { break; }
             }
 
             // Returns a 1-based stage number: if stage index 0 is not yet won it returns 1. When

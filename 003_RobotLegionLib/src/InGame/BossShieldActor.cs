@@ -69,7 +69,7 @@ namespace RobotLegionLib.InGame
         {
             const float SHIELD_RADIUS = 0.53f;
 
-            SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Item,
+            SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Shield"),
                 Vector2.Zero, 1.0f, SHIELD_RADIUS);
             // The collision circle is 0.65 of the sprite size. It starts static and inactive, and

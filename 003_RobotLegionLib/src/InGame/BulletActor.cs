@@ -97,7 +97,7 @@ public class BulletActor : BattlefieldSpriteActor, IPoolItem
         _bulletParameter = _assetPackage.GetAsset<BulletParameter>(assetLabel + "Parameter");
 
         // setup animation
-        SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.AlignedBoundingBoxSpatialItem,
+        SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                                                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(assetLabel),
                                                 Vector2.Zero, 1f, GetRenderDepth());
         SetSpriteData(spriteData);

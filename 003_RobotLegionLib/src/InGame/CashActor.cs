@@ -84,7 +84,7 @@ namespace RobotLegionLib.InGame
 
         public void OnCreateByPool()
         {
-            SpriteRenderingData newSprite = SpriteRenderingData.Create(SpatialItemType.Actor,
+            SpriteRenderingData newSprite = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("CashSmall"),
                 Vector2.Zero, 1f, 0.75f + 0.0001f * _cashInstanceIndex);
             SetSpriteData(newSprite);

@@ -37,7 +37,7 @@ namespace RobotLegionLib.InGame
 
         public void OnCreateByPool()
         {
-            SpriteRenderingData explosionData = SpriteRenderingData.Create(SpatialItemType.SPRITE, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("RobotExplosion01"), Vector2.Zero, 1.0f, 0.2f);
+            SpriteRenderingData explosionData = SpriteRenderingData.Create(SpatialItemType.Dynamic, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("RobotExplosion01"), Vector2.Zero, 1.0f, 0.2f);
             SetSpriteData(explosionData);
 
             BehaviorNode behavior = _assetPackage.GetAssetCopy<BehaviorNode>("RobotExplosionBehavior");

@@ -21,7 +21,7 @@ namespace RobotLegionLib.InGame {
         public override void OnCreateByPool() {
             base.OnCreateByPool();
             
-            int bulletDamageLevel = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.BulletPower].Level;
+            int bulletDamageLevel = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Damage].Level;
             switch(bulletDamageLevel) {
             case 0:
                 // The leading zero is only padding, and this is an ordinary decimal 50.

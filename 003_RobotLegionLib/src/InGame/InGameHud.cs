@@ -247,7 +247,7 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
     /// </summary>
     private SpriteRenderingData CreateHudSprite(string textureLabel, Vector2 spritePos, float depth)
     {
-        SpriteRenderingData spriteData = RobotGlobals.CreateHudSprite(SpatialItemType.AlignedBoundingBox,
+        SpriteRenderingData spriteData = RobotGlobals.CreateHudSprite(SpatialItemType.Static,
                                                                         textureLabel, spritePos, depth);
         _sprites.Add(spriteData);
 
@@ -261,7 +261,7 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
         TextureRegion tRegion = BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(textureLabel);
         // Origin (0, 0.5) anchors the meter at its left middle, so scaling the width grows it to
         // the right only.
-        SpriteRenderingData spriteData = new SpriteRenderingData(SpatialItemType.AlignedBoundingBoxSpatialItem,
+        SpriteRenderingData spriteData = new SpriteRenderingData(SpatialItemType.Dynamic,
                                                                     tRegion.Texture, tRegion.SourceRect,
                                                                     spritePos,
                                                                     0f, new Vector2(0f, 0.5f), Vector2.One, Color.White, depth);

@@ -383,7 +383,7 @@ namespace RobotLegionLib.InGame
         void CreateBackground()
         {
             _rearBackgroundSprite = SpriteRenderingData.Create(
-				SpatialItemType.Unit,
+				SpatialItemType.Static,
                 PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("BgBack"),
                 Vector2.Zero,
                 1.0f,
@@ -395,7 +395,7 @@ namespace RobotLegionLib.InGame
 			_backgroundSprites = new List<SpriteRenderingData>(5);
 
 			SpriteRenderingData sprite = SpriteRenderingData.Create(
-				SpatialItemType.Unit,
+				SpatialItemType.Static,
 				PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Battlefield"),
 				Vector2.Zero,
 				1.0f,

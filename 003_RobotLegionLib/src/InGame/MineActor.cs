@@ -58,7 +58,7 @@ namespace RobotLegionLib.InGame
         #region IPoolItem interface
         public void OnCreateByPool()
         {
-            SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.CUSTOM_TYPE,
+            SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Mine01"),
                 Vector2.Zero, 1.0f,
                 0.875f);

@@ -71,7 +71,7 @@ namespace RobotLegionLib.InGame {
 		public override void OnCreateByPool() {
 			base.OnCreateByPool();
 			
-			int legsUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.Legs].Level;
+			int legsUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Speed].Level;
 			switch(legsUpgrade) {
 			case 0:
 				_robotParameter.MovementSpeed = 150.0f;
@@ -90,7 +90,7 @@ namespace RobotLegionLib.InGame {
 				break;
 			}
 			
-			int hullUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.Hull].Level;
+			int hullUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Armor].Level;
 			switch(hullUpgrade) {
 			case 0:
 				_robotParameter.Hp = 200;
@@ -109,7 +109,7 @@ namespace RobotLegionLib.InGame {
 				break;
 			}
 			
-			int magnetUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.Magnet].Level;
+			int magnetUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.CashMagnet].Level;
 			switch(magnetUpgrade) {
 			case 0:
 				_magnetStrength = 25.0f;
@@ -128,7 +128,7 @@ namespace RobotLegionLib.InGame {
 				break;
 			}
 			
-			int regenerationUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.Battery].Level;
+			int regenerationUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Regeneration].Level;
 			switch(regenerationUpgrade) {
 			case 0:
 				// A value of -1 turns regeneration off; UpdateHealth checks for exactly this
@@ -147,7 +147,7 @@ namespace RobotLegionLib.InGame {
 				break;
 			}
 			
-			int multiShotUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.MultiShot].Level;
+			int multiShotUpgrade = RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Multishot].Level;
 			switch(multiShotUpgrade) {
 			case 0:
 				_multiShotCount = 0;
@@ -161,7 +161,7 @@ namespace RobotLegionLib.InGame {
 			}
 			
 			float fireRateMultiplier = 1.0f;
-			switch(RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeGroup.FireRate].Level) {
+			switch(RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.RateOfFire].Level) {
 			case 0:
 				fireRateMultiplier = 1.0f; 
 				break;
@@ -186,7 +186,7 @@ namespace RobotLegionLib.InGame {
 			firingNode.KeyframeSequence.SetPlaybackSpeed(fireRateMultiplier);
 			firingActionNode.KeyframeSequence.SetPlaybackSpeed(fireRateMultiplier);
 			
-            _woundedHud = SpriteRenderingData.Create(SpatialItemType.Hud,
+            _woundedHud = SpriteRenderingData.Create(SpatialItemType.Static,
                                                      BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Wounding"),
                                                      Vector2.Zero,
                                                      1.0f,

@@ -63,7 +63,7 @@ namespace RobotLegionLib.InGame
 
         public void OnCreateByPool()
         {
-            SpriteRenderingData newSprite = SpriteRenderingData.Create(SpatialItemType.Actor,
+            SpriteRenderingData newSprite = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Puddle"),
                 Vector2.Zero, 1f, 0.9f + 0.0001f * _puddleInstanceIndex);
             SetSpriteData(newSprite);

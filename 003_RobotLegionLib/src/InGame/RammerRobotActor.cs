@@ -39,7 +39,7 @@ namespace RobotLegionLib.InGame
         {
             base.OnCreateByPool();
 
-            _shieldSprite = SpriteRenderingData.Create(SpatialItemType.Actor,
+            _shieldSprite = SpriteRenderingData.Create(SpatialItemType.Dynamic,
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Shield"),
                 Vector2.Zero, 1f, 0.55f);
             _shieldMount = SpriteData.Mount(_shieldSprite);

@@ -2,6 +2,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Box2D.XNA;
+using PrivaLix;
 
 using PrivaLix.Actor;
 using PrivaLix.Spatial;
@@ -160,7 +161,7 @@ namespace RobotLegionLib.InGame
 			string robotParameterAssetName = _assetNameBase + "RobotParameter";
 			_robotParameter = _assetPackage.GetAsset<RobotParameter>(robotParameterAssetName);
 
-			SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Dummy, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(spriteTextureName), Vector2.Zero, 1.0f, this.GetBodySpriteDepth());
+			SpriteRenderingData spriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(spriteTextureName), Vector2.Zero, 1.0f, this.GetBodySpriteDepth());
 			spriteData.NormalizedOrigin = _robotParameter.SpriteOrigin;
 
 			SetSpriteData(spriteData);
@@ -183,7 +184,7 @@ namespace RobotLegionLib.InGame
 			// itself turns with movement.
 			if (BriririoEngineComponent.Instance.TextureLibrary.TextureRegionExists(legTextureName))
 			{
-				SpriteRenderingData legSpriteData = SpriteRenderingData.Create(SpatialItemType.Dummy, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(legTextureName), Vector2.Zero, 1.0f, this.GetLegSpriteDepth());
+				SpriteRenderingData legSpriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(legTextureName), Vector2.Zero, 1.0f, this.GetLegSpriteDepth());
 				legSpriteData.NormalizedOrigin = _robotParameter.SpriteOrigin;
 
 				_legSpriteMount = this.SpriteData.Mount(legSpriteData);
@@ -227,7 +228,7 @@ namespace RobotLegionLib.InGame
 				_revealer.CacheActorState(REVEALER_INACTIVE);
 				_revealer.UpdateEnabled = true;
 
-				SpriteRenderingData revealerSpriteData = SpriteRenderingData.Create(SpatialItemType.Dummy, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("RobotRevealer1"), Vector2.Zero, 1.0f, 0.2f);
+				SpriteRenderingData revealerSpriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("RobotRevealer1"), Vector2.Zero, 1.0f, 0.2f);
 				_revealer.SetSpriteData(revealerSpriteData);
 
 				this.SpriteData.Mount(revealerSpriteData);

@@ -49,7 +49,7 @@ namespace RobotLegionLib.InGame
             base.OnCreateByPool();
 
             // Made once per pooled instance and kept when the actor is reused, not on every spawn.
-            _shieldSprite = SpriteRenderingData.Create(SpatialItemType.Sprite, 
+            _shieldSprite = SpriteRenderingData.Create(SpatialItemType.Dynamic, 
                                                        BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Shield"), 
                                                        Vector2.Zero,
                                                        1.0f,

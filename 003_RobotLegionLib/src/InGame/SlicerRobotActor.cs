@@ -65,7 +65,7 @@ namespace RobotLegionLib.InGame
 
             _swordOffTexture = BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("SlicerSword01");
             _swordOnTexture = BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("SlicerSword02");
-            SpriteRenderingData swordSpriteData = SpriteRenderingData.Create(SpatialItemType.Item, _swordOffTexture,
+            SpriteRenderingData swordSpriteData = SpriteRenderingData.Create(SpatialItemType.Dynamic, _swordOffTexture,
                 Vector2.Zero, 1, 0.575f);
             _swordSpriteMount = this.SpriteData.Mount(swordSpriteData);
             _swordSpriteMount.Position = new Vector2(8, 0);

@@ -45,7 +45,7 @@ namespace RobotLegionLib.InGame
             // live, further sparks are dropped.
             for (int i = 0; i < SPARK_SPRITE_COUNT; i++)
             {
-                SpriteRenderingData initSparkSprite = new SpriteRenderingData(SpatialItemType.CUSTOM_TYPE,
+                SpriteRenderingData initSparkSprite = new SpriteRenderingData(SpatialItemType.Dynamic,
                     sparkTexture.Texture, sparkTexture.SourceRect,
                     Vector2.Zero, 0.0f, new Vector2(0.5f, 0.5f), Vector2.One, Color.White, 0.15f);
                 _pendingSparks.Add(new SparkInfo(initSparkSprite));

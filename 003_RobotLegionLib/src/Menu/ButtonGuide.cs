@@ -81,28 +81,28 @@ namespace RobotLegionLib.Menu
 				ttWriter.CreateTextSprite(font, COUNTER_BASE_NAME + i, i.ToString());
 			}
 
-			_backSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Repellent, BACK_BUTTON, _guideFrame.Position, 0.35f));
-			_decideSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Repellent, DECIDE_BUTTON, _guideFrame.Position, 0.35f));
-			_selectSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Repellent, SELECT_ICON, _guideFrame.Position, 0.35f));
+			_backSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, BACK_BUTTON, _guideFrame.Position, 0.35f));
+			_decideSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, DECIDE_BUTTON, _guideFrame.Position, 0.35f));
+			_selectSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, SELECT_ICON, _guideFrame.Position, 0.35f));
 
-			_buyNowSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Repellent, BUY_BUTTON, _guideFrame.Position, 0.35f));
+			_buyNowSprite = _guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, BUY_BUTTON, _guideFrame.Position, 0.35f));
 
 			// The flash sprite is mounted on the buy button rather than the frame. That way it
 			// follows the buy button when the layout moves it, and (8, -1) is an offset from that
 			// button.
-			_buyNowFlashSprite = _buyNowSprite.Sprite.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Repellent, BUY_BUTTON_FLASH, _guideFrame.Position, 0.34f));
+			_buyNowFlashSprite = _buyNowSprite.Sprite.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, BUY_BUTTON_FLASH, _guideFrame.Position, 0.34f));
 			_buyNowFlashSprite.Position = new Vector2(8.0f, -1.0f);
 			_buyNowFlashSprite.Sprite.SpriteColor = Color.Red;
 
 			// From left to right: cash icon at -475, "Cash:" at -415 and the counter at -345, all
 			// relative to the frame.
-			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Attractor, "CashIcon", _guideFrame.Position + new Vector2(-475.0f, 0.0f), 0.35f));
-			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Attractor, GUIDE_CASH, _guideFrame.Position + new Vector2(-415.0f, 0.0f), 0.35f));
+			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, "CashIcon", _guideFrame.Position + new Vector2(-475.0f, 0.0f), 0.35f));
+			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, GUIDE_CASH, _guideFrame.Position + new Vector2(-415.0f, 0.0f), 0.35f));
 
 			_cashCounter = new CounterSpriteActor("CashCounter");
 			_cashCounter.SetupCounterAssets(BriririoEngineComponent.Instance.TextureLibrary, COUNTER_BLANK, COUNTER_BASE_NAME, 7, 0.35f);
 			_cashCounter.Position = _guideFrame.Position + new Vector2(-345.0f, 0.0f);
-			_cashCounter.CounterAlignment = CounterSpriteAlignment.LeftAligned;
+			_cashCounter.CounterAlignment = CounterSpriteAlignment.Left;
 			BriririoEngineComponent.Instance.ActorList.AddActor(_cashCounter);
 			BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(_cashCounter.SpriteData);
 

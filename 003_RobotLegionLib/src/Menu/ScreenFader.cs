@@ -58,7 +58,7 @@ namespace RobotLegionLib.Menu
             // Stretches the texture to a 1280x720 screen whatever its pixel size.
             Vector2 relativeScale = new Vector2(1280f / faderTexture.Texture.Width, 720f / faderTexture.Texture.Height);
 
-            _faderQuad = SpriteRenderingData.Create(SpatialItemType.NONE, faderTexture, Vector2.Zero, relativeScale, 0.15f);
+            _faderQuad = SpriteRenderingData.Create(SpatialItemType.Static, faderTexture, Vector2.Zero, relativeScale, 0.15f);
             BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(_faderQuad);
 
             _faderColor = Color.Black;

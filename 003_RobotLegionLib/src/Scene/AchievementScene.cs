@@ -80,20 +80,20 @@ namespace RobotLegionLib.Scene
 				// row's left edge.
 				FrameSpriteActor achievementItemSprite = CreateFrameSprite(frameName, buttonStartTopLeft + buttonStep * new Vector2(0.5f, 1.0f), buttonSize, 0.55f, true);
 
-                SpriteRenderingData titleSprite = CreateTextSprite(achievementFont, titleStr, Vector2.Zero, 0.5f, SpatialItemType.Hud, Color.White, Vector2.One);
+                SpriteRenderingData titleSprite = CreateTextSprite(achievementFont, titleStr, Vector2.Zero, 0.5f, SpatialItemType.Dynamic, Color.White, Vector2.One);
                 titleSprite.NormalizedOrigin = new Vector2(0.0f, 0.5f);
                 titleSprite.GetMount(0).Sprite.NormalizedOrigin = new Vector2(0.0f, 0.5f);
                 SpriteMount titleMount = achievementItemSprite.SpriteData.Mount(titleSprite);
                 titleMount.Position = new Vector2(-8, -15);
 
-                SpriteRenderingData descSprite = CreateTextSprite(achievementDescFont, descStr, Vector2.Zero, 0.5f, SpatialItemType.Hud, Color.White, Vector2.One);
+                SpriteRenderingData descSprite = CreateTextSprite(achievementDescFont, descStr, Vector2.Zero, 0.5f, SpatialItemType.Dynamic, Color.White, Vector2.One);
                 descSprite.NormalizedOrigin = new Vector2(0.0f, 0);
                 descSprite.GetMount(0).Sprite.NormalizedOrigin = new Vector2(0.0f, 0.0f);
                 SpriteMount descMount = achievementItemSprite.SpriteData.Mount(descSprite);
                 descMount.Position = new Vector2(-8, -7);
 
                 // Create and position the icon
-                SpriteRenderingData iconData = CreateHudSprite("Icon_" + typeStr, Vector2.Zero, 0.5f, SpatialItemType.Hud);
+                SpriteRenderingData iconData = CreateHudSprite("Icon_" + typeStr, Vector2.Zero, 0.5f, SpatialItemType.Dynamic);
                 SpriteMount iconMount = achievementItemSprite.SpriteData.Mount(iconData);
                 iconMount.Position = new Vector2(-9.5f, 0);
 

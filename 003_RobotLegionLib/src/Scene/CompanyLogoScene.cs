@@ -87,7 +87,7 @@ namespace RobotLegionLib.Scene
             base.OnActivated();
 
 			// This reference is kept so that OnDeactivated can remove the logo from the HUD index.
-			_logoSprite = RobotGlobals.CreateHudSprite(SpatialItemType.Attractor, "CompanyLogo", Vector2.Zero, 0.5f);
+			_logoSprite = RobotGlobals.CreateHudSprite(SpatialItemType.Static, "CompanyLogo", Vector2.Zero, 0.5f);
 
 			// Resetting the counter means every activation holds the logo for the full 3 seconds.
 			_activationCounter = 0.0f;

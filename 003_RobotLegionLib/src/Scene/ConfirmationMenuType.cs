@@ -11,6 +11,7 @@ namespace RobotLegionLib.Scene
         GotoTitle,
         CancelOptions,
         PurchaseGame,
-        Error
+        Error,
+        RestartStage
     }
 }

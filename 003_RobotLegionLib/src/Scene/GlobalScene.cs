@@ -134,7 +134,7 @@ namespace RobotLegionLib.Scene
 
             // "Feat Accomplished!"
             SpriteRenderingData featTextSprite = CreateTextSprite(featAccomplishedFont, "Feat Accomplished!",
-                Vector2.Zero, 0.05f, SpatialItemType.StaticHud, Color.White, Vector2.One);
+                Vector2.Zero, 0.05f, SpatialItemType.Dynamic, Color.White, Vector2.One);
             // Left-centre origin makes the text grow to the right from its mount point whatever
             // its length.
             featTextSprite.NormalizedOrigin = new Vector2(0, 0.5f);
@@ -164,7 +164,7 @@ namespace RobotLegionLib.Scene
 
             // Dummy achievement label, to size the sprite accordingly.
             SpriteRenderingData dummyTextRendering = CreateTextSprite(achievementFont, RobotGlobals.Achievements.GetTitle(RobotAchievementType.BULLETSTORM.ToString()),
-                Vector2.Zero, 0.05f, SpatialItemType.StaticHud, Color.White, Vector2.One);
+                Vector2.Zero, 0.05f, SpatialItemType.Dynamic, Color.White, Vector2.One);
             dummyTextRendering.NormalizedOrigin = new Vector2(0, 0.5f);
             dummyTextRendering.GetMount(0).Sprite.NormalizedOrigin = new Vector2(0, 0.5f);
             
@@ -173,7 +173,7 @@ namespace RobotLegionLib.Scene
             _achievementTextSprite = dummyTextRendering;
 
             SpriteRenderingData achievementIconRendering = CreateHudSprite("Icon_"+RobotAchievementType.BULLETSTORM.ToString(),
-                Vector2.Zero, 0.05f, SpatialItemType.StaticHud);
+                Vector2.Zero, 0.05f, SpatialItemType.Dynamic);
             SpriteMount achievementIconMount = _achievementDisplay.SpriteData.Mount(achievementIconRendering);
             achievementIconMount.Position = new Vector2(-9.25f, 6f);
             _achievementIconSprite = achievementIconRendering;

@@ -22,12 +22,12 @@ namespace RobotLegionLib.Scene
 
         protected override void SetupButtonGuide()
         {
-            ItanoGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(true, false, false);
+            RobotGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(true, false, false);
         }
 
         protected override void UpdateActivated(float deltaSeconds)
         {
-            if(BriririoEngineComponent.Instance.InputMap.IsButtonPressed(ItanoGlobals.MainControllerIndex, "MenuCancel"))
+            if(BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "MenuCancel"))
             {
                 SoundSystem.Play(SoundDefs.menu_cancel);
                 BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("TitleMenu");

@@ -5,6 +5,7 @@ namespace RobotLegionLib.Scene
     /// </summary>
     internal enum InGameExitTarget
     {
+        Unknown,
         Pause,
         Victory,
         Lose,

@@ -62,7 +62,7 @@ namespace RobotLegionLib.Scene
     {
       // Stops rumble so the controller does not keep shaking after leaving play.
       GamePad.SetVibration(RobotGlobals.MainPlayerIndex, 0f, 0f);
-      base.OnActivated();
+      base.OnDeactivated();
       // Stats are applied only when the scene left for a known reason; Victory marks them as a
       // win.
       if (this._exitTarget == InGameExitTarget.Unknown)

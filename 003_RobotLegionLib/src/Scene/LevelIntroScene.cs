@@ -28,21 +28,21 @@ namespace RobotLegionLib.Scene
 			Sound.SoundSystem.Play(Sound.SoundDefs.music_action);
 
             CreateHudSprite("ScanLines", Vector2.Zero, 0.94f);
-            SpriteRenderingData levelFaceSpriteData = CreateHudSprite("LevelIntroFace", Vector2.Zero, 0.55f, SpatialItemType.Repellent);
-            SpriteRenderingData topBorderSpriteData = CreateHudSprite("LevelIntroBorder", Vector2.Zero, 0.55f, SpatialItemType.Repellent);
+            SpriteRenderingData levelFaceSpriteData = CreateHudSprite("LevelIntroFace", Vector2.Zero, 0.55f, SpatialItemType.Dynamic);
+            SpriteRenderingData topBorderSpriteData = CreateHudSprite("LevelIntroBorder", Vector2.Zero, 0.55f, SpatialItemType.Dynamic);
             // Stretches the border to 1280 units wide whatever its texture width; a 64-wide
             // texture gets an X scale of 20.
             topBorderSpriteData.Scale = new Vector2(1280.0f / topBorderSpriteData.Size.X, 1.0f);
 
-            SpriteRenderingData bottomBorderSpriteData = CreateHudSprite("LevelIntroBorder", Vector2.Zero, 0.55f, SpatialItemType.Repellent);
+            SpriteRenderingData bottomBorderSpriteData = CreateHudSprite("LevelIntroBorder", Vector2.Zero, 0.55f, SpatialItemType.Dynamic);
             // The bottom border reuses the top border's scale and is flipped vertically, so the
             // pair mirrors each other.
             bottomBorderSpriteData.Scale = topBorderSpriteData.Scale;
             bottomBorderSpriteData.SpriteEffect = SpriteEffects.FlipVertically;
-            SpriteRenderingData nameText = CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/LevelIntroFont"), "Level " + RobotGlobals.InGameMain.SelectedLevel, Vector2.Zero, 0.5f, SpatialItemType.Repellent, Color.White);
+            SpriteRenderingData nameText = CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/LevelIntroFont"), "Level " + RobotGlobals.InGameMain.SelectedLevel, Vector2.Zero, 0.5f, SpatialItemType.Dynamic, Color.White);
             // The shadow sits at a slightly different depth from the name text so the two never
             // share a layer value. Its start position is 3 units lower so it shows as an offset.
-            SpriteRenderingData nameShadowText = CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/LevelIntroFont"), "Level " + RobotGlobals.InGameMain.SelectedLevel, Vector2.Zero, 0.5001f, SpatialItemType.Repellent, Color.Black);
+            SpriteRenderingData nameShadowText = CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/LevelIntroFont"), "Level " + RobotGlobals.InGameMain.SelectedLevel, Vector2.Zero, 0.5001f, SpatialItemType.Dynamic, Color.Black);
 
             // Every piece starts at X 1600, and their behaviors animate them from there. The
             // borders at Y -245 and -55 sit 95 units above and below the face's centre at -150.

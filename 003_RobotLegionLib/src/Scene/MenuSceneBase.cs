@@ -286,7 +286,7 @@ namespace RobotLegionLib.Scene
         //#-----------------------------------------------------------------------------------------
         protected SpriteRenderingData CreateHudSprite(String textureLabel, Vector2 spritePos, float depth)
         {
-            return CreateHudSprite(textureLabel, spritePos, depth, SpatialItemType.SpatialItemType_Default);
+            return CreateHudSprite(textureLabel, spritePos, depth, SpatialItemType.Dynamic);
         }
 
         //#-----------------------------------------------------------------------------------------
@@ -303,7 +303,13 @@ namespace RobotLegionLib.Scene
         //#-----------------------------------------------------------------------------------------
         protected SpriteRenderingData CreateTextSprite(SpriteFont spriteFont, String text, Vector2 spritePos, float depth, Color textColor, Vector2 dropShadowAmount)
         {
-            return CreateTextSprite(spriteFont, text, spritePos, depth, SpatialItemType.SpatialItemType_Default, textColor, dropShadowAmount);
+            return CreateTextSprite(spriteFont, text, spritePos, depth, SpatialItemType.Dynamic, textColor, dropShadowAmount);
+        }
+
+        //#-----------------------------------------------------------------------------------------
+        protected SpriteRenderingData CreateTextSprite(SpriteFont spriteFont, String text, Vector2 spritePos, float depth, SpatialItemType spatialType, Color textColor)
+        {
+            return CreateTextSprite(spriteFont, text, spritePos, depth, spatialType, textColor, Vector2.Zero);
         }
 
         //#-----------------------------------------------------------------------------------------
@@ -407,7 +413,7 @@ namespace RobotLegionLib.Scene
             // The depth argument is not used. The frame is always drawn at 0.55 with the label at
             // 0.50, and the label is mounted to the frame so it follows it.
             FrameSpriteActor buttonFrame = CreateFrameSprite("ButtonNormal", position, dimensions, 0.55f, true);
-            SpriteRenderingData buttonNameData = CreateTextSprite(_menuButtonTextFont, buttonName, Vector2.Zero, 0.50f, SpatialItemType.SpatialItemType_Clipped, textColor, new Vector2(1.0f, 1.0f));
+            SpriteRenderingData buttonNameData = CreateTextSprite(_menuButtonTextFont, buttonName, Vector2.Zero, 0.50f, SpatialItemType.Dynamic, textColor, new Vector2(1.0f, 1.0f));
             buttonFrame.SpriteData.Mount(buttonNameData);
 
             // Each button gets its own copy of the behavior, so its animation state is not shared

@@ -23,18 +23,18 @@ namespace RobotLegionLib.Scene
       // The same title font serves both the white text and its black shadow copy.
       Microsoft.Xna.Framework.Graphics.SpriteFont spriteFont = RobotLegionLib.RobotGlobals.FontCache.GetSpriteFont("Menu/TitleFont");
       this.CreateHudSprite("TitleBGDark", Microsoft.Xna.Framework.Vector2.Zero, 0.96f);
-      PrivaLix.Sprite.SpriteRenderingData spriteData2 = this.CreateHudSprite("TitleBG", Microsoft.Xna.Framework.Vector2.Zero, 0.95f, PrivaLix.Spatial.SpatialItemType.Unset);
-      PrivaLix.Sprite.SpriteRenderingData spriteData3 = this.CreateHudSprite("TitleLogo", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Unset);
-      PrivaLix.Sprite.SpriteRenderingData spriteData4 = this.CreateHudSprite("ScreenFlash", Microsoft.Xna.Framework.Vector2.Zero, 0.050000004f, PrivaLix.Spatial.SpatialItemType.Unset);
+      PrivaLix.Sprite.SpriteRenderingData spriteData2 = this.CreateHudSprite("TitleBG", Microsoft.Xna.Framework.Vector2.Zero, 0.95f, PrivaLix.Spatial.SpatialItemType.Dynamic);
+      PrivaLix.Sprite.SpriteRenderingData spriteData3 = this.CreateHudSprite("TitleLogo", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Dynamic);
+      PrivaLix.Sprite.SpriteRenderingData spriteData4 = this.CreateHudSprite("ScreenFlash", Microsoft.Xna.Framework.Vector2.Zero, 0.050000004f, PrivaLix.Spatial.SpatialItemType.Dynamic);
       // Stretches the flash sprite to cover a 1280x720 screen; for a 64x64 texture the scale is 20
       // by 11.25.
       spriteData4.Scale = new Microsoft.Xna.Framework.Vector2(1280f / spriteData4.Size.X, 720f / spriteData4.Size.Y) * 1f;
-      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData1 = this.CreateTextSprite(spriteFont, "Press Start", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Unset, Microsoft.Xna.Framework.Color.White, Microsoft.Xna.Framework.Vector2.Zero);
+      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData1 = this.CreateTextSprite(spriteFont, "Press Start", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Dynamic, Microsoft.Xna.Framework.Color.White, Microsoft.Xna.Framework.Vector2.Zero);
       // The black copy at depth 0.551 sits just behind the white text at 0.55 and is offset three
       // pixels to read as a drop shadow.
-      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData2 = this.CreateTextSprite(spriteFont, "Press Start", Microsoft.Xna.Framework.Vector2.Zero, 0.551f, PrivaLix.Spatial.SpatialItemType.Unset, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Vector2.Zero);
-      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData3 = this.CreateTextSprite(RobotLegionLib.RobotGlobals.FontCache.GetSpriteFont("Menu/CopyrightFont"), "Copyright 2012-2013 Example Studio", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Unset, Microsoft.Xna.Framework.Color.LightGray, Microsoft.Xna.Framework.Vector2.Zero);
-      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData4 = this.CreateTextSprite(RobotLegionLib.RobotGlobals.FontCache.GetSpriteFont("Menu/CopyrightFont"), "Copyright 2012-2013 Example Studio", Microsoft.Xna.Framework.Vector2.Zero, 0.551f, PrivaLix.Spatial.SpatialItemType.Unset, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Vector2.Zero);
+      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData2 = this.CreateTextSprite(spriteFont, "Press Start", Microsoft.Xna.Framework.Vector2.Zero, 0.551f, PrivaLix.Spatial.SpatialItemType.Dynamic, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Vector2.Zero);
+      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData3 = this.CreateTextSprite(RobotLegionLib.RobotGlobals.FontCache.GetSpriteFont("Menu/CopyrightFont"), "Copyright 2012-2013 Example Studio", Microsoft.Xna.Framework.Vector2.Zero, 0.55f, PrivaLix.Spatial.SpatialItemType.Dynamic, Microsoft.Xna.Framework.Color.LightGray, Microsoft.Xna.Framework.Vector2.Zero);
+      PrivaLix.Sprite.SpriteRenderingData spriteRenderingData4 = this.CreateTextSprite(RobotLegionLib.RobotGlobals.FontCache.GetSpriteFont("Menu/CopyrightFont"), "Copyright 2012-2013 Example Studio", Microsoft.Xna.Framework.Vector2.Zero, 0.551f, PrivaLix.Spatial.SpatialItemType.Dynamic, Microsoft.Xna.Framework.Color.Black, Microsoft.Xna.Framework.Vector2.Zero);
       // The flash actor is kept in a field so the start press can switch it to its PressedStart
       // state.
       this._screenFlashActor = this.CreateScreenFlashActor(spriteData4, new Microsoft.Xna.Framework.Vector2(0.0f, 0.0f), "ScreenFlashBehavior", Microsoft.Xna.Framework.Color.Transparent, true);
@@ -80,8 +80,8 @@ namespace RobotLegionLib.Scene
           // Must come before the profile calls so later input and profile checks follow this
           // controller.
           RobotLegionLib.RobotGlobals.SetMainControllerIndex(playerIndex);
-          this.CurrentProfileHandler.ResetProfileChangeCheck();
-          this.CurrentProfileHandler.EnableProfileAssignment();
+          RobotLegionLib.CurrentProfileHandler.ResetProfileChangeCheck();
+          RobotLegionLib.CurrentProfileHandler.EnableProfileAssignment();
           RobotLegionLib.Sound.SoundSystem.Play(RobotLegionLib.Sound.SoundDefs.thunder);
           PrivaLix.BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("TitleMenu");
           this._screenFlashActor.RequestStateChange(new PrivaLix.Actor.ActorState("PressedStart"));

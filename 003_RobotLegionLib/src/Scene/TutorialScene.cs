@@ -15,9 +15,19 @@ namespace RobotLegionLib.Scene
 	public class TutorialScene : MenuSceneBase
     {
         // Event Handlers
-        protected override void OnActivated()
+        protected virtual void SetupScanlines()
         {
             this.CreateHudSprite("ScanLines", Vector2.Zero, 0.94f);
+        }
+
+        protected virtual void SetupButtonGuide()
+        {
+            RobotGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(false, true, false);
+        }
+
+        protected override void OnActivated()
+        {
+            SetupScanlines();
 
             // All elements are positioned from this point, so moving it shifts the whole panel
             // together.
@@ -56,7 +66,7 @@ namespace RobotLegionLib.Scene
             // Fades the screen in from any fade left over by the previous scene.
             RobotGlobals.GlobalScene.ScreenFader.TargetAlpha = 0;
 
-            RobotGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(false, true, false);
+            SetupButtonGuide();
         }
 
         protected override void OnDeactivated()

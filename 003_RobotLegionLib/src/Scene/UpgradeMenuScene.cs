@@ -6,6 +6,7 @@ using PrivaLix.Asset;
 using PrivaLix.Menu;
 using PrivaLix.Misc;
 using PrivaLix.Scene;
+using PrivaLix.Spatial;
 using PrivaLix.Sprite;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -71,14 +72,14 @@ namespace RobotLegionLib.Scene
                 SpriteActor sprite = menuItem.DisplayActor as SpriteActor;
 
                 SpriteRenderingData nameText = CreateTextSprite(_menuButtonTextFont, GetUpgradeName(upgradeType),
-                    Vector2.Zero, 0.5f, SpatialItemType.CUSTOM_TYPE, Color.White, Vector2.Zero);
+                    Vector2.Zero, 0.5f, SpatialItemType.Dynamic, Color.White, Vector2.Zero);
                 nameText.NormalizedOrigin = new Vector2(0, 0.5f);
 
                 SpriteMount mount = sprite.SpriteData.Mount(nameText);
                 mount.Position = new Vector2(-8.5f, -6);
 
                 SpriteRenderingData iconData = CreateHudSprite(GetUpgradeIconTexture(upgradeType),
-                    Vector2.Zero, 0.5f, SpatialItemType.CUSTOM_TYPE);
+                    Vector2.Zero, 0.5f, SpatialItemType.Dynamic);
                 mount = sprite.SpriteData.Mount(iconData);
                 mount.Position = new Vector2(-9.5f, -6);
 
@@ -87,7 +88,7 @@ namespace RobotLegionLib.Scene
 
                 // price
                 SpriteRenderingData priceData = CreateHudSprite("CashIcon",
-                    Vector2.Zero, 0.5f, SpatialItemType.CUSTOM_TYPE);
+                    Vector2.Zero, 0.5f, SpatialItemType.Dynamic);
                 mount = sprite.SpriteData.Mount(priceData);
                 mount.Position = new Vector2(3.75f, 10);
                 _priceIcons.Add(mount);
@@ -96,7 +97,7 @@ namespace RobotLegionLib.Scene
                     GetTextTextureName(upgradeFont, " "), "Digit");
                 mount = priceData.Mount(priceCounter.SpriteData);
                 mount.Position = new Vector2(6.15f, 0);
-                priceCounter.CounterAlignment = CounterSpriteAlignment.RIGHT;
+                priceCounter.CounterAlignment = CounterSpriteAlignment.Right;
                 _priceCounters.Add(priceCounter);
 
                 float iconSpace = -16;
@@ -109,7 +110,7 @@ namespace RobotLegionLib.Scene
                 for (int j = 0; j < maxLevel; j++)
                 {
                     iconData = CreateHudSprite("UpgradeIndicatorInactive",
-                        Vector2.Zero, 0.5f, SpatialItemType.CUSTOM_TYPE);
+                        Vector2.Zero, 0.5f, SpatialItemType.Dynamic);
                     iconData.NormalizedOrigin = new Vector2(0, 0.5f);
                     mount = priceScope.Mount(iconData);
                     mount.Position = new Vector2(iconSpace, 24);

@@ -38,9 +38,9 @@ namespace RobotLegionLib.Scene
         {
             // we use upsell audio for versus and rescue legion. could be made generic
             SoundSystem.Play((_upsellAssetBase == "RL") ? SoundDefs.upsell_legion : SoundDefs.upsell_versus);
-            CreateTextSprite(ItanoGlobals.FontCache.GetSpriteFont("Menu/SceneTitleFont"), _gameTitle,
+            CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/SceneTitleFont"), _gameTitle,
                 new Vector2(0.0f, -275.0f), 0.55f, Color.White, Vector2.One * 2.0f);
-            CreateTextSprite(ItanoGlobals.FontCache.GetSpriteFont("Menu/MenuButtonFont"), "Available Now on Xbox Live Indie Games!",
+            CreateTextSprite(RobotGlobals.FontCache.GetSpriteFont("Menu/MenuButtonFont"), "Available Now on Xbox Live Indie Games!",
                 new Vector2(0.0f, -225.0f), 0.55f, Color.White, Vector2.One * 2.0f);
 
             _screenshots = new List<SpriteRenderingData>(4);
@@ -54,7 +54,7 @@ namespace RobotLegionLib.Scene
 
             base.OnActivated();
 
-            ItanoGlobals.GlobalScene.ScreenFader.TargetAlpha = 0.0f;
+            RobotGlobals.GlobalScene.ScreenFader.TargetAlpha = 0.0f;
             SetupButtonGuide();
         }
 
@@ -76,7 +76,7 @@ namespace RobotLegionLib.Scene
 
         protected virtual void SetupButtonGuide()
         {
-            ItanoGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(true, false, false);
+            RobotGlobals.GlobalScene.ButtonGuide.UpdateButtonLayout(true, false, false);
         }
 
         protected override void OnDeactivated()
@@ -110,7 +110,7 @@ namespace RobotLegionLib.Scene
             }
 
 
-            if (BriririoEngineComponent.Instance.InputMap.IsButtonPressed(ItanoGlobals.MainControllerIndex, "MenuCancel"))
+            if (BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "MenuCancel"))
             {
                 SoundSystem.Play(SoundDefs.menu_cancel);
                 BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("TitleMenu");

@@ -39,5 +39,9 @@ namespace RobotLegionLib.Sound
         first_thunder,
         quick_swoosh,
         swoosh_out,
+
+        menu_cancel,
+        upsell_legion,
+        upsell_versus,
     }
 }
