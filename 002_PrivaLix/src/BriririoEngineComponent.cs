@@ -166,7 +166,9 @@ namespace PrivaLix
 
 		public override void Initialize()
 		{
-			_contentLoader = new ContentLoader(Game.Content, true);
+			// Loads run inline in Update: MonoGame creates graphics resources on the game's thread,
+			// which a loading thread holding the job list would wait on while Update waits for it.
+			_contentLoader = new ContentLoader(Game.Content, false);
 
 			// The world, additive and HUD indices are all built with the same arguments, 64, 1024
 			// and 1024.
