@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Microsoft.Xna.Framework.Content;
 using PrivaLix.Misc;
 
 namespace RobotLegionLib.InGame
@@ -33,6 +34,8 @@ namespace RobotLegionLib.InGame
 			_scheduleEntries = new List<SpawningScheduleEntry>(16);
 		}
 
+		// Get-only, so the content reader fills it only when it is marked for serialization.
+		[ContentSerializer]
 		public List<SpawningScheduleEntry> ScheduleEntries
 		{
 			get {return _scheduleEntries;}
