@@ -27,7 +27,13 @@ namespace Itano.Tests
         public override bool IsButtonPressed(InputMapping mapping) { return IsButtonDown(mapping) && !_last.Contains(mapping.GetKey().Value); }
         public override bool IsConnected() { return false; }
         public override float GetFloat(InputMapping mapping) { return IsButtonDown(mapping) ? 1 : 0; }
-        public override Vector2 GetVector2(InputMapping mapping) { return Vector2.Zero; }
+        /// <summary>WASD is the left stick and the arrow keys the right one, as on the keyboard.</summary>
+        public override Vector2 GetVector2(InputMapping mapping)
+        {
+            bool left = mapping.GetThumbstick() == InputThumbstick.Left;
+            Func<Keys, Keys, float> axis = (minus, plus) => (_now.Contains(plus) ? 1 : 0) - (_now.Contains(minus) ? 1 : 0);
+            return left ? new Vector2(axis(Keys.A, Keys.D), axis(Keys.S, Keys.W)) : new Vector2(axis(Keys.Left, Keys.Right), axis(Keys.Down, Keys.Up));
+        }
     }
 
     /// <summary>
@@ -97,6 +103,22 @@ namespace Itano.Tests
         public void UntilSceneSet(string setName, string activeScene, double seconds = 20)
         {
             Until(() => Scenes.CurrentSceneSetName == setName && Scenes.GetScene(activeScene).SceneState == GameSceneState.Activated, seconds, setName);
+        }
+
+        /// <summary>Goes through the title with Space, which signs the local gamer in and reads the save.</summary>
+        public void SignIn()
+        {
+            Run(() => { Scenes.SetCurrentSceneSet("Title"); return 0; });
+            UntilSceneSet("Title", "Title");
+            Press(Microsoft.Xna.Framework.Input.Keys.Space);
+            UntilSceneSet("TitleMenu", "TitleMenu");
+        }
+
+        /// <summary>Starts a level through its intro, as the menus do, and waits for play.</summary>
+        public void StartLevel(int level)
+        {
+            Run(() => { RobotLegionLib.RobotGlobals.InGameMain.SelectedLevel = level; Scenes.SetCurrentSceneSet("LevelIntro"); return 0; });
+            UntilSceneSet("InGame", "InGame", 30);
         }
 
         /// <summary>Presses a key for one frame and lets it go.</summary>

@@ -63,9 +63,9 @@ namespace RobotLegionLib.Scene
       // Stops rumble so the controller does not keep shaking after leaving play.
       GamePad.SetVibration(RobotGlobals.MainPlayerIndex, 0f, 0f);
       base.OnDeactivated();
-      // Stats are applied only when the scene left for a known reason; Victory marks them as a
-      // win.
-      if (this._exitTarget == InGameExitTarget.Unknown)
+      // Stats are applied only when the level ended; Victory marks them as a win. A pause ends
+      // nothing.
+      if (this._exitTarget == InGameExitTarget.Unknown || this._exitTarget == InGameExitTarget.Pause)
         return;
       RobotGlobals.SaveData.ApplySessionStats(RobotGlobals.InGameMain.SessionStats, this._exitTarget == InGameExitTarget.Victory);
     }
@@ -100,9 +100,9 @@ namespace RobotLegionLib.Scene
     {
       // The game keeps updating during the exit delay so explosions and the like go on playing.
       RobotGlobals.InGameMain.Update(deltaSeconds);
-      // A loss holds for 1.5 seconds and other exits for 2.5 before the switch; an unknown exit
-      // switches at once.
-      return this._exitTarget == InGameExitTarget.Unknown || (this._exitTarget != InGameExitTarget.Lose ? (double) this.SecondsInCurrentState > 2.5 : (double) this.SecondsInCurrentState > 1.5);
+      // A loss holds for 1.5 seconds and a victory for 2.5 before the switch; a pause or an
+      // unknown exit switches at once.
+      return this._exitTarget == InGameExitTarget.Unknown || this._exitTarget == InGameExitTarget.Pause || (this._exitTarget != InGameExitTarget.Lose ? (double) this.SecondsInCurrentState > 2.5 : (double) this.SecondsInCurrentState > 1.5);
     }
   }
 }
