@@ -441,9 +441,8 @@ namespace RobotLegionLib
 					try
 					{
 						XmlSerializer serializer = new XmlSerializer(saveDataItem.GetType());
-		                // OpenOrCreate does not truncate, so a shorter document written over a
-		                // longer file leaves old bytes at its end.
-		                TextWriter writer = new StreamWriter(container.OpenFile(filename, FileMode.OpenOrCreate));
+		                // Create truncates, so a shorter document leaves none of the old one behind.
+		                TextWriter writer = new StreamWriter(container.OpenFile(filename, FileMode.Create));
 		                serializer.Serialize(writer, saveDataItem);
 		                writer.Close();
 					}
