@@ -112,6 +112,7 @@ namespace Itano.Tests
             UntilSceneSet("Title", "Title");
             Press(Microsoft.Xna.Framework.Input.Keys.Space);
             UntilSceneSet("TitleMenu", "TitleMenu");
+            Assert.True(RobotLegionLib.CurrentProfileHandler.SaveDataReadComplete);
         }
 
         /// <summary>Starts a level through its intro, as the menus do, and waits for play.</summary>

@@ -1,0 +1,126 @@
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using PrivaLix.Actor;
+using PrivaLix.Menu;
+using RobotLegionLib;
+using RobotLegionLib.Menu;
+using RobotLegionLib.Scene;
+using Xunit;
+
+namespace Itano.Tests
+{
+    [Collection("Game")]
+    public class MenuTests
+    {
+        readonly GameFixture _game;
+        public MenuTests(GameFixture game) { _game = game; }
+
+        static MenuActor Menu(GameFixture game, string scene)
+        {
+            return (MenuActor)typeof(MenuSceneBase).GetField("_menuActor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Scenes.GetScene(scene));
+        }
+
+        void Show(string set)
+        {
+            _game.Run(() => { _game.Scenes.SetCurrentSceneSet(set); return 0; });
+            _game.UntilSceneSet(set, set);
+        }
+
+        [Fact]
+        public void BuyingAnUpgradeTakesTheCashRaisesTheLevelAndIsSaved()
+        {
+            _game.SignIn();
+            _game.Run(() => { CurrentProfileHandler.ResetSaveData(); RobotGlobals.SaveData.CurrentCash = 1200; return 0; });
+            Show("Upgrades");
+            int price = _game.Run(() => RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Armor].Price);
+
+            _game.Press(Keys.Space);
+            Assert.Equal(1200 - price, RobotGlobals.SaveData.CurrentCash);
+            Assert.Equal(1, RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Armor].Level);
+            Assert.True(RobotGlobals.Achievements.IsUnlocked(RobotAchievementType.MECHANIC.ToString()));
+
+            // Without the cash for the next level, buying is refused.
+            _game.Press(Keys.Space);
+            Assert.Equal(1200 - price, RobotGlobals.SaveData.CurrentCash);
+            Assert.Equal(1, RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Armor].Level);
+
+            // The purchase was written to the storage folder and reads back.
+            _game.Run(() => { RobotGlobals.SaveData.CurrentCash = 0; CurrentProfileHandler.ReadGamerSaveData(); return 0; });
+            Assert.Equal(1200 - price, RobotGlobals.SaveData.CurrentCash);
+            Assert.Equal(1, RobotGlobals.SaveData.GetUpgrades()[(int)UpgradeType.Armor].Level);
+
+            // The armor upgrade makes the hero tougher in the next level.
+            _game.StartLevel(1);
+            Assert.Equal(250, RobotGlobals.InGameMain.HeroRobot.MaxHp);
+        }
+
+        [Fact]
+        public void AStageOpensWhenTheOneBeforeItIsWon()
+        {
+            _game.SignIn();
+            _game.Run(() =>
+            {
+                CurrentProfileHandler.ResetSaveData();
+                RobotGlobals.SaveData.StageVictory[0] = StageVictoryType.Perfect;
+                RobotGlobals.SaveData.StageVictory[1] = StageVictoryType.Normal;
+                return 0;
+            });
+            Show("LevelSelect");
+            MenuActor menu = Menu(_game, "LevelSelect");
+            // Only the open stages can be chosen: 1 always, 2 and 3 after wins in 1 and 2.
+            Assert.Equal(3, menu.ItemCount);
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.True(((MenuFrameSpriteActor)menu.GetMenuItem(i).DisplayActor).ButtonEnabled);
+            }
+        }
+
+        [Fact]
+        public void OptionChangesApplyOrAreDiscarded()
+        {
+            _game.SignIn();
+            _game.Run(() => { RobotGlobals.Options.RestoreDefaults(); RobotGlobals.Options.CommitValues(); return 0; });
+            Show("OptionMenu");
+
+            // Left lowers the sound volume by one step at once; Backspace asks before discarding.
+            _game.Press(Keys.Left);
+            Assert.Equal(0.95f, RobotGlobals.Options.SoundVolume, 3);
+            _game.Press(Keys.Back);
+            _game.UntilSceneSet("ConfirmCancelOptions", "ConfirmCancelOptions");
+            _game.Press(Keys.Space);
+            _game.UntilSceneSet("TitleMenu", "TitleMenu");
+            Assert.Equal(1.0f, RobotGlobals.Options.SoundVolume, 3);
+
+            // Apply Settings, the last item, keeps the change and writes the options.
+            Show("OptionMenu");
+            _game.Frames(15); // held left/right repeats every 0.125 s, and the last press set that delay
+            _game.Press(Keys.Left);
+            for (int i = 0; i < 4; i++) _game.Press(Keys.Down);
+            _game.Press(Keys.Space);
+            _game.UntilSceneSet("TitleMenu", "TitleMenu");
+            Assert.False(RobotGlobals.Options.HasPendingCommits());
+            Assert.Contains("<SoundVolume>0.9", File.ReadAllText(Path.Combine(_game.SaveFolder, "Robot Legions", "robotOptions.xml")));
+        }
+
+        [Fact]
+        public void AnUnreadableSaveShowsTheErrorDialogWhichGoesBackToTheTitle()
+        {
+            _game.SignIn();
+            Show("MainMenu");
+            _game.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(_game.SaveFolder, "Robot Legions", "robotSave.xml"), "not a save");
+                CurrentProfileHandler.ReadGamerSaveData();
+                return 0;
+            });
+            Assert.Equal(GamerErrorStatus.ReadError, CurrentProfileHandler.ErrorStatus);
+            _game.UntilSceneSet("ConfirmError", "ConfirmError");
+            _game.Press(Keys.Space);
+            _game.UntilSceneSet("Title", "Title");
+            Assert.Equal(GamerErrorStatus.None, CurrentProfileHandler.ErrorStatus);
+            Assert.False(CurrentProfileHandler.GamerSignedIn());
+            File.Delete(Path.Combine(_game.SaveFolder, "Robot Legions", "robotSave.xml"));
+        }
+    }
+}
