@@ -119,6 +119,10 @@ namespace Itano.Tests
                 _game.Until(() => boss.DangerState != BossDangerState.None, 5, "danger");
                 _game.Run(() => { Main.Spawner.KillAll(); return 0; });
                 _game.UntilSceneSet("Victory", "Victory", 30);
+
+                // After the last level, Next Level leads to the end of the game.
+                _game.Press(Keys.Space);
+                _game.UntilSceneSet("EndGame", "EndGame");
             }
             finally
             {
