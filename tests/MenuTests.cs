@@ -104,6 +104,17 @@ namespace Itano.Tests
         }
 
         [Fact]
+        public void BackFromTheTitleMenuAsksAndThenSignsTheGamerOut()
+        {
+            _game.SignIn();
+            _game.Press(Keys.Back);
+            _game.UntilSceneSet("ConfirmGotoTitle", "ConfirmGotoTitle");
+            _game.Press(Keys.Space);
+            _game.UntilSceneSet("Title", "Title");
+            Assert.False(CurrentProfileHandler.GamerSignedIn());
+        }
+
+        [Fact]
         public void AnUnreadableSaveShowsTheErrorDialogWhichGoesBackToTheTitle()
         {
             _game.SignIn();
