@@ -65,6 +65,12 @@ namespace Itano.Tests
 
         public GameSceneManager Scenes { get { return BriririoEngineComponent.Instance.SceneManager; } }
 
+        /// <summary>The menu of a menu scene, to see its items and selection.</summary>
+        public PrivaLix.Menu.MenuActor Menu(string scene)
+        {
+            return (PrivaLix.Menu.MenuActor)typeof(RobotLegionLib.Scene.MenuSceneBase).GetField("_menuActor", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Scenes.GetScene(scene));
+        }
+
         public T Run<T>(Func<T> func)
         {
             T result = default(T);

@@ -1,5 +1,4 @@
 using System.IO;
-using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using PrivaLix.Actor;
 using PrivaLix.Menu;
@@ -15,11 +14,6 @@ namespace Itano.Tests
     {
         readonly GameFixture _game;
         public MenuTests(GameFixture game) { _game = game; }
-
-        static MenuActor Menu(GameFixture game, string scene)
-        {
-            return (MenuActor)typeof(MenuSceneBase).GetField("_menuActor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Scenes.GetScene(scene));
-        }
 
         void Show(string set)
         {
@@ -67,7 +61,7 @@ namespace Itano.Tests
                 return 0;
             });
             Show("LevelSelect");
-            MenuActor menu = Menu(_game, "LevelSelect");
+            MenuActor menu = _game.Menu("LevelSelect");
             // Only the open stages can be chosen: 1 always, 2 and 3 after wins in 1 and 2.
             Assert.Equal(3, menu.ItemCount);
             for (int i = 0; i < 3; i++)

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using PrivaLix;
@@ -18,11 +17,6 @@ namespace Itano.Tests
         readonly GameFixture _game;
         public StartTests(GameFixture game) { _game = game; }
 
-        static MenuActor Menu(GameFixture game, string scene)
-        {
-            return (MenuActor)typeof(MenuSceneBase).GetField("_menuActor", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game.Scenes.GetScene(scene));
-        }
-
         [Fact]
         public void LogoThenTitleThenStartReachesTheTitleMenu()
         {
@@ -36,7 +30,7 @@ namespace Itano.Tests
             Assert.True(CurrentProfileHandler.SaveDataReadComplete);
 
             // A first run has no Continue: Start New Game, Options, Credits, Exit Game.
-            MenuActor menu = Menu(_game, "TitleMenu");
+            MenuActor menu = _game.Menu("TitleMenu");
             Assert.Equal(4, menu.ItemCount);
             Assert.Equal("PlayFirst", menu.GetSelectedItem().Payload);
             _game.Press(Keys.Down);

@@ -15,9 +15,6 @@ namespace PrivaLix.Asset
     /// </summary>
     public class ContentLoader
     {
-        // affinity constants
-        const int LOADING_THREAD_AFFINITY = 5;
-
         // content manager
         ContentManager _contentManager;
         // job list

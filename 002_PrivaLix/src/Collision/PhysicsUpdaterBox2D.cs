@@ -61,10 +61,6 @@ namespace PrivaLix.Collision
 
     public class PhysicsUpdaterBox2D : PhysicsUpdater, IContactListener
     {
-        /// <summary>
-        /// Pins the simulation thread to hardware thread 4 on the Xbox 360.
-        /// </summary>
-        const int BOX2D_THREAD_AFFINITY = 4;
         System.Threading.Thread _updateThread;
         AutoResetEvent _updateStart;
         AutoResetEvent _updateFinish;
