@@ -109,6 +109,17 @@ namespace Itano.Tests
         }
 
         [Fact]
+        public void TheHelpAndUpsellScreensLoadThoughNoMenuLeadsToThem()
+        {
+            _game.SignIn();
+            Show("HelpMenu");
+            Show("UpsellRlMenu");
+            Show("UpsellLotrlMenu");
+            _game.Press(Keys.Back);
+            _game.UntilSceneSet("TitleMenu", "TitleMenu");
+        }
+
+        [Fact]
         public void AnUnreadableSaveShowsTheErrorDialogWhichGoesBackToTheTitle()
         {
             _game.SignIn();
