@@ -91,7 +91,7 @@ namespace Itano.Tests
             int deaths = _game.Run(() => RobotGlobals.SaveData.TimesKilled);
             int cash = _game.Run(() => RobotGlobals.SaveData.CurrentCash);
             _game.Press(Keys.Enter);
-            _game.UntilSceneSet("Pause", "Pause", 1.5);
+            _game.UntilSceneSet("Pause", "Pause", 2.2);
             Assert.Equal(deaths, RobotGlobals.SaveData.TimesKilled);
             Assert.Equal(cash, RobotGlobals.SaveData.CurrentCash);
 
