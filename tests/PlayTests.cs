@@ -91,7 +91,10 @@ namespace Itano.Tests
             int deaths = _game.Run(() => RobotGlobals.SaveData.TimesKilled);
             int cash = _game.Run(() => RobotGlobals.SaveData.CurrentCash);
             _game.Press(Keys.Enter);
-            _game.UntilSceneSet("Pause", "Pause", 2.2);
+            _game.UntilSceneSet("Pause", "Pause");
+            // The level stops at once behind the menu, and stays paused with its stats untouched.
+            Assert.Equal(PrivaLix.Scene.GameSceneState.Loaded, _game.Scenes.GetScene("InGame").SceneState);
+            _game.Until(() => _game.Scenes.GetScene("Pause").SecondsInCurrentState > 3, 10, "three seconds of pause");
             Assert.Equal(deaths, RobotGlobals.SaveData.TimesKilled);
             Assert.Equal(cash, RobotGlobals.SaveData.CurrentCash);
 
