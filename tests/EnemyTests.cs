@@ -15,11 +15,6 @@ namespace Itano.Tests
         readonly GameFixture _game;
         public EnemyTests(GameFixture game) { _game = game; }
 
-        static List<EnemyRobotActor> ActiveEnemies()
-        {
-            return (List<EnemyRobotActor>)typeof(EnemySpawner).GetField("_activeEnemies", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(RobotGlobals.InGameMain.Spawner);
-        }
-
         static float Reload(RobotActor robot)
         {
             return (float)typeof(RobotActor).GetField("_reloadTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(robot);
@@ -51,7 +46,7 @@ namespace Itano.Tests
                 {
                     PlayerRobotActor hero = RobotGlobals.InGameMain.HeroRobot;
                     hero.TakeDamage(hero.CurrentHp - hero.MaxHp, hero.Position, Vector2.UnitY);
-                    foreach (EnemyRobotActor enemy in ActiveEnemies())
+                    foreach (EnemyRobotActor enemy in GameFixture.ActiveEnemies())
                     {
                         string kind = enemy.GetType().Name;
                         if (!states.ContainsKey(kind)) states[kind] = new HashSet<string>();
@@ -70,11 +65,11 @@ namespace Itano.Tests
                 EnemyRobotActor carrier = null;
                 int before = _game.Run(() =>
                 {
-                    carrier = ActiveEnemies().Find(e => e.GetType().Name == "CarrierRobotActor" && e.IsAlive);
+                    carrier = GameFixture.ActiveEnemies().Find(e => e.GetType().Name == "CarrierRobotActor" && e.IsAlive);
                     carrier.TakeDamage(100000, carrier.Position, Vector2.UnitY);
                     return spawned();
                 });
-                _game.Until(() => !ActiveEnemies().Contains(carrier) || carrier.CurrentState.StateName == "DEAD", 5, "the carrier to die");
+                _game.Until(() => !GameFixture.ActiveEnemies().Contains(carrier) || carrier.CurrentState.StateName == "DEAD", 5, "the carrier to die");
                 Assert.True(_game.Run(spawned) > before);
             }
             finally

@@ -65,6 +65,12 @@ namespace Itano.Tests
 
         public GameSceneManager Scenes { get { return BriririoEngineComponent.Instance.SceneManager; } }
 
+        /// <summary>The enemies the level's spawner has in play.</summary>
+        public static List<RobotLegionLib.InGame.EnemyRobotActor> ActiveEnemies()
+        {
+            return (List<RobotLegionLib.InGame.EnemyRobotActor>)typeof(RobotLegionLib.InGame.EnemySpawner).GetField("_activeEnemies", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(RobotLegionLib.RobotGlobals.InGameMain.Spawner);
+        }
+
         /// <summary>The menu of a menu scene, to see its items and selection.</summary>
         public PrivaLix.Menu.MenuActor Menu(string scene)
         {

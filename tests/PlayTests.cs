@@ -19,11 +19,6 @@ namespace Itano.Tests
 
         static InGameMain Main { get { return RobotGlobals.InGameMain; } }
 
-        static List<EnemyRobotActor> ActiveEnemies()
-        {
-            return (List<EnemyRobotActor>)typeof(EnemySpawner).GetField("_activeEnemies", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Main.Spawner);
-        }
-
         [Fact]
         public void NewGameGoesThroughTutorialAndIntroIntoLevelOneAndWins()
         {
@@ -40,15 +35,15 @@ namespace Itano.Tests
             _game.UntilSceneSet("InGame", "InGame");
 
             // The schedule brings enemies in; the hero, put beside one and aiming at it, shoots it.
-            _game.Until(() => ActiveEnemies().Exists(e => e.IsAlive && !Main.Battlefield.OutOfLevel(e, 0)), 20, "an enemy on the battlefield");
+            _game.Until(() => GameFixture.ActiveEnemies().Exists(e => e.IsAlive && !Main.Battlefield.OutOfLevel(e, 0)), 20, "an enemy on the battlefield");
             _game.Run(() =>
             {
-                EnemyRobotActor target = ActiveEnemies().Find(e => e.IsAlive && !Main.Battlefield.OutOfLevel(e, 0));
+                EnemyRobotActor target = GameFixture.ActiveEnemies().Find(e => e.IsAlive && !Main.Battlefield.OutOfLevel(e, 0));
                 Main.HeroRobot.Position = target.Position - new Vector2(80, 0);
                 _game.Keys.Held.Add(Keys.Right);
                 return 0;
             });
-            _game.Until(() => Main.SessionStats.EnemiesDestroyed > 0 || ActiveEnemies().Exists(e => e.CurrentHp < e.MaxHp), 5, "a hit");
+            _game.Until(() => Main.SessionStats.EnemiesDestroyed > 0 || GameFixture.ActiveEnemies().Exists(e => e.CurrentHp < e.MaxHp), 5, "a hit");
             _game.Run(() => { _game.Keys.Held.Remove(Keys.Right); return 0; });
 
             // Every scheduled enemy killed ends the level in victory; the results are saved.
@@ -112,8 +107,8 @@ namespace Itano.Tests
             try
             {
                 _game.StartLevel(18);
-                _game.Until(() => ActiveEnemies().Exists(e => e is BossRobotActor), 30, "the boss");
-                BossRobotActor boss = _game.Run(() => (BossRobotActor)ActiveEnemies().Find(e => e is BossRobotActor));
+                _game.Until(() => GameFixture.ActiveEnemies().Exists(e => e is BossRobotActor), 30, "the boss");
+                BossRobotActor boss = _game.Run(() => (BossRobotActor)GameFixture.ActiveEnemies().Find(e => e is BossRobotActor));
                 _game.Run(() => { Main.HeroRobot.TakeDamage(-100000, Vector2.Zero, Vector2.UnitY); return 0; });
                 _game.Until(() => boss.CurrentState.StateName == "SPIRAL_FIRE", 20, "spiral fire");
                 _game.Until(() => boss.CurrentState.StateName == "SPREAD_FIRE", 20, "spread fire");
