@@ -1,7 +1,9 @@
 using System.IO;
 using Microsoft.Xna.Framework.Input;
+using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Menu;
+using PrivaLix.Sprite;
 using RobotLegionLib;
 using RobotLegionLib.Menu;
 using RobotLegionLib.Scene;
@@ -47,6 +49,28 @@ namespace Itano.Tests
             // The armor upgrade makes the hero tougher in the next level.
             _game.StartLevel(1);
             Assert.Equal(250, RobotGlobals.InGameMain.HeroRobot.MaxHp);
+        }
+
+        [Fact]
+        public void TheGuideShowsTheCashIconLabelAndNumberFromLeftToRight()
+        {
+            _game.SignIn();
+            _game.Run(() => { CurrentProfileHandler.ResetSaveData(); RobotGlobals.SaveData.CurrentCash = 123456; return 0; });
+            Show("MainMenu");
+            _game.Run(() =>
+            {
+                SpriteRenderingData frame = ((SpriteActor)BriririoEngineComponent.Instance.ActorList.GetActor("Guide")).SpriteData;
+                // The last two mounted on the frame are the cash icon and "Cash:".
+                Assert.Equal(-475f, frame.GetMount(frame.MountCount - 2).Sprite.Position.X - frame.Position.X, 1);
+                Assert.Equal(-415f, frame.GetMount(frame.MountCount - 1).Sprite.Position.X - frame.Position.X, 1);
+                // The number starts at the counter's place, right of the label.
+                SpriteRenderingData counter = ((SpriteActor)BriririoEngineComponent.Instance.ActorList.GetActor("CashCounter")).SpriteData;
+                for (int i = 0; i < counter.MountCount; i++)
+                {
+                    Assert.True(counter.GetMount(i).Position.X >= 0);
+                }
+                return 0;
+            });
         }
 
         [Fact]

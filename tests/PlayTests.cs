@@ -33,6 +33,16 @@ namespace Itano.Tests
             _game.UntilSceneSet("LevelIntro", "LevelIntro");
             Assert.Equal(1, Main.SelectedLevel);
             _game.UntilSceneSet("InGame", "InGame");
+            // The HUD's armor number ends at its place, left of the "/".
+            _game.Run(() =>
+            {
+                PrivaLix.Sprite.SpriteRenderingData armor = ((PrivaLix.Actor.SpriteActor)Main.ActorList.GetActor("PlayerHealth")).SpriteData;
+                for (int i = 0; i < armor.MountCount; i++)
+                {
+                    Assert.True(armor.GetMount(i).Position.X <= 0);
+                }
+                return 0;
+            });
 
             // The schedule brings enemies in; the hero, put beside one and aiming at it, shoots it.
             _game.Until(() => GameFixture.ActiveEnemies().Exists(e => e.IsAlive && !Main.Battlefield.OutOfLevel(e, 0)), 20, "an enemy on the battlefield");

@@ -202,7 +202,7 @@ namespace PrivaLix.Sprite
 
                         // Shadows and the main text share this origin, so each shadow lands at its
                         // own offset from the text.
-                        Vector2 localTextOffset = dropShadowOffset + new Vector2(buttonGuideXPadding + buttonGuideExtents.X, 0.0f);
+                        Vector2 localTextOffset = dropShadowOffset + new Vector2(buttonGuideExtents.X, 0.0f);
 
                         if (dropShadows != null)
                         {

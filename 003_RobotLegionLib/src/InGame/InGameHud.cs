@@ -281,6 +281,7 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
         // run before any counter is created.
         counter.SetupCounterAssets(BriririoEngineComponent.Instance.TextureLibrary, INGAME_HUD_BLANK, INGAME_HUD_NUMBER, digitCount, 0.45f);
         counter.Position = counterPosition;
+        counter.CounterAlignment = CounterSpriteAlignment.Left;
         RobotGlobals.InGameMain.ActorList.AddActor(counter);
         BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(counter.SpriteData);
 

@@ -96,13 +96,14 @@ namespace RobotLegionLib.Menu
 
 			// From left to right: cash icon at -475, "Cash:" at -415 and the counter at -345, all
 			// relative to the frame.
-			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, "CashIcon", _guideFrame.Position + new Vector2(-475.0f, 0.0f), 0.35f));
-			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, GUIDE_CASH, _guideFrame.Position + new Vector2(-415.0f, 0.0f), 0.35f));
+			// A mount's offset is scaled by the frame, so the pixel offsets are divided by its scale.
+			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, "CashIcon", _guideFrame.Position + new Vector2(-475.0f, 0.0f), 0.35f)).Position = new Vector2(-475.0f / _guideFrame.SpriteData.Scale.X, 0.0f);
+			_guideFrame.SpriteData.Mount(RobotGlobals.CreateHudSprite(SpatialItemType.Dynamic, GUIDE_CASH, _guideFrame.Position + new Vector2(-415.0f, 0.0f), 0.35f)).Position = new Vector2(-415.0f / _guideFrame.SpriteData.Scale.X, 0.0f);
 
 			_cashCounter = new CounterSpriteActor("CashCounter");
 			_cashCounter.SetupCounterAssets(BriririoEngineComponent.Instance.TextureLibrary, COUNTER_BLANK, COUNTER_BASE_NAME, 7, 0.35f);
 			_cashCounter.Position = _guideFrame.Position + new Vector2(-345.0f, 0.0f);
-			_cashCounter.CounterAlignment = CounterSpriteAlignment.Left;
+			_cashCounter.CounterAlignment = CounterSpriteAlignment.Right;
 			BriririoEngineComponent.Instance.ActorList.AddActor(_cashCounter);
 			BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(_cashCounter.SpriteData);
 
