@@ -2,7 +2,12 @@ using System.Collections.Generic;
 using System.Threading;
 using Box2D.XNA;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using PrivaLix.Achievements;
 using PrivaLix.Actor;
+using PrivaLix.Animation;
+using PrivaLix.Asset;
 using PrivaLix.Collision;
 using PrivaLix.Misc;
 using PrivaLix.Scene;
@@ -52,6 +57,141 @@ namespace Itano.Tests
             Assert.Equal(GameSceneState.Activated, menu.SceneState);
             Assert.Equal(1, global.Activations);
             Assert.Equal("Title", manager.PreviousSceneSetName);
+
+            // A set never defined holds no scene, so every scene is taken down.
+            manager.SetCurrentSceneSet("Nowhere");
+            for (int i = 0; i < 10; i++) manager.Update(0.016f);
+            Assert.Equal(GameSceneState.Unloaded, global.SceneState);
+            Assert.Equal(GameSceneState.Unloaded, menu.SceneState);
+        }
+
+        class Feats : AchievementManager
+        {
+            public List<string> Acquired = new List<string>();
+            public Feats() { AddBooleanAchievement("OLD", "Old", "", 10); AddBooleanAchievement("NEW", "New", "", 10); }
+            protected override void OnAchievementAcquired(AchievementDefinition definition) { Acquired.Add(definition.Label); }
+        }
+
+        [Fact]
+        public void FeatsMissingFromASaveStartLockedAndCanStillBeUnlocked()
+        {
+            AchievementProgressData saved = new Feats().WriteProgressData();
+            saved.ProgressEntries.RemoveAll(entry => entry.Label != "OLD");
+            saved.ProgressEntries[0].Progress = 1;
+
+            Feats feats = new Feats();
+            feats.ReadProgressData(saved);
+            Assert.True(feats.IsUnlocked("OLD"));
+            Assert.Equal(0, feats.GetProgress("NEW"));
+            feats.Unlock("NEW");
+            Assert.Equal(new[] { "NEW" }, feats.Acquired);
+            Assert.Equal(2, feats.UnlockedCount);
+        }
+
+        class Ticker : Actor
+        {
+            public int Updates;
+            public Ticker() : base("Ticker") { UpdateEnabled = true; }
+            public override void Update(float deltaSeconds) { Updates++; }
+        }
+
+        [Fact]
+        public void ActorsDisabledAndEnabledBetweenUpdatesKeepUpdating()
+        {
+            ActorList list = new ActorList(4);
+            Ticker ticker = new Ticker();
+            list.AddActor(ticker);
+            list.Update(0.1f);
+            ticker.UpdateEnabled = false;
+            ticker.UpdateEnabled = true;
+            list.Update(0.1f);
+            Assert.Equal(2, ticker.Updates);
+        }
+
+        [Fact]
+        public void SequencesThatEndLeaveTheUpdater()
+        {
+            SequenceUpdater updater = new SequenceUpdater(2);
+            List<Keyframe<int>> keys = new List<Keyframe<int>> { new Keyframe<int>(0, 0), new Keyframe<int>(1, 10) };
+            KeyframeSequence<int> looping = updater.CreateSequence(new KeyframeDataInt(keys) { LoopType = SequenceLoopType.Loop });
+            KeyframeSequence<int> once = updater.CreateSequence(new KeyframeDataInt(keys));
+            looping.Start();
+            once.Start();
+            updater.Update(2);
+            Assert.False(once.IsPlaying);
+            Assert.Equal(1, updater.ActiveSequenceCount);
+        }
+
+        [Fact]
+        public void AMissingAssetFailsItsLoadAndTheQueueGoesOn()
+        {
+            ContentLoader loader = new ContentLoader(new ContentManager(new GameServiceContainer(), "."), false);
+            List<string> done = new List<string>();
+            loader.Load<Texture2D>("Missing", (path, texture) => done.Add(path + (texture == null ? " failed" : "")));
+            loader.Load<Texture2D>("AlsoMissing", (path, texture) => done.Add(path + (texture == null ? " failed" : "")));
+            loader.Update();
+            loader.Update();
+            Assert.Equal(new[] { "Missing failed", "AlsoMissing failed" }, done);
+
+            // Without a content manager nothing is loading.
+            TextureLibrary library = new TextureLibrary(null, new ContentLoader(null, false));
+            library.AddTextureRegion("Robot", "Art/Robot");
+            Assert.False(library.IsLoadingTextures());
+        }
+
+        [Fact]
+        public void AStaticItemAcrossACellBorderIsFoundOnce()
+        {
+            SpatialIndex index = new SpatialIndex(100, 100);
+            TextureRegion region = new TextureRegion("Robot", "Robot", new Rectangle(0, 0, 40, 40), null);
+            SpriteRenderingData sprite = SpriteRenderingData.Create(SpatialItemType.Static, region, new Vector2(100, 50), 1.0f, 0.5f);
+            index.AddItem(sprite);
+            List<SpatialItem> found = new List<SpatialItem>();
+            index.GetItemsInRect(ref found, new Rectangle(0, 0, 200, 100));
+            Assert.Single(found);
+        }
+
+        [Fact]
+        public void SpritesFollowANewRegionsSizeAndStopFollowingWhenUnmounted()
+        {
+            SpriteRenderingData sprite = SpriteRenderingData.Create(SpatialItemType.Dynamic, new TextureRegion("Big", "Big", new Rectangle(0, 0, 60, 60), null), Vector2.Zero, 1.0f, 0.5f);
+            sprite.SetTextureRegion(new TextureRegion("Small", "Small", new Rectangle(0, 0, 30, 20), null));
+            Assert.Equal(new Vector2(30, 20), sprite.Size);
+            Assert.Equal(new Vector2(15, 10), sprite.Origin);
+
+            SpriteRenderingData child = SpriteRenderingData.Create(SpatialItemType.Dynamic, new TextureRegion("Small", "Small", new Rectangle(0, 0, 30, 20), null), Vector2.Zero, 1.0f, 0.5f);
+            SpriteMount mount = sprite.Mount(child);
+            sprite.Unmount(child);
+            mount.Position = new Vector2(10, 0);
+            Assert.Equal(Vector2.Zero, child.Position);
+
+            // A counter never set up has nothing to release or colour.
+            CounterSpriteActor counter = new CounterSpriteActor("Counter");
+            counter.ReleaseCounterAssets();
+            counter.CounterColor = Color.Red;
+            Assert.Equal(Color.White, counter.CounterColor);
+        }
+
+        class Node
+        {
+            public Node Next;
+            public Node[] Children;
+            public int[,] Grid;
+        }
+
+        [Fact]
+        public void AssetCopiesKeepCyclesArraysOfOtherAssembliesAndGrids()
+        {
+            Node node = new Node { Children = new[] { new Node() }, Grid = new int[,] { { 1, 2 }, { 3, 4 } } };
+            node.Next = node;
+            AssetPackage package = new AssetPackage();
+            package.AddAsset("Node", node);
+
+            Node copy = package.GetAssetCopy<Node>("Node");
+            Assert.NotSame(node, copy);
+            Assert.Same(copy, copy.Next);
+            Assert.NotSame(node.Children[0], copy.Children[0]);
+            Assert.Equal(4, copy.Grid[1, 1]);
         }
 
         class StateActor : Actor

@@ -39,8 +39,7 @@ namespace PrivaLix.Achievements
         }
 
         /// <summary>
-        /// Counts definitions, not progress entries. After ReadProgressData the two lists can
-        /// differ in length.
+        /// Counts definitions, not progress entries.
         /// </summary>
         public int Count 
 		{
@@ -54,8 +53,7 @@ namespace PrivaLix.Achievements
         {
             get
             {
-                // Counts over progress entries, so an achievement whose entry was dropped by
-                // ReadProgressData never counts as unlocked.
+                // Counts over progress entries.
                 int count = 0;
                 foreach (AchievementProgressEntry entry in _progressEntries)
                 {
@@ -290,9 +288,8 @@ namespace PrivaLix.Achievements
 
         public void ReadProgressData(AchievementProgressData progressData)
         {
-            // Progress is rebuilt only from the saved data. An achievement missing from it loses
-            // its progress entry, and Unlock, AddProgress or GetProgress on it then dereference
-            // null. A saved label with no current definition is dropped.
+            // Progress is rebuilt from the saved data. An achievement missing from it starts again
+            // at no progress. A saved label with no current definition is dropped.
             _progressEntries.Clear();
             foreach (AchievementProgressEntry entry in progressData.ProgressEntries)
             {
@@ -303,6 +300,11 @@ namespace PrivaLix.Achievements
                 {
                     _progressEntries.Add(new AchievementProgressEntry(definition, entry.Progress));
                 }
+            }
+            foreach (AchievementDefinition definition in _achievements)
+            {
+                if (GetAchievementProgress(definition.Label) == null)
+                    _progressEntries.Add(new AchievementProgressEntry(definition, 0));
             }
         }
 

@@ -38,9 +38,8 @@ namespace PrivaLix.Achievements
 
 		public void AddProgress(int progressAmount)
 		{
-			// The sum is checked before adding, but a large positive amount can already wrap
-			// negative here and be stored as is.
-			if (_progress + progressAmount < Int32.MaxValue)
+			// The room left is checked before adding, so a large amount is clamped, not wrapped.
+			if (progressAmount < Int32.MaxValue - _progress)
 			{
 				_progress += progressAmount;
 			}

@@ -95,9 +95,9 @@ namespace PrivaLix.Actor
             if (_actorList.Contains(actorToRemove))
             {
                 _actorList.Remove(actorToRemove);
-                // Queued even when the actor is not updating; removing an absent actor from the
-                // update list is harmless.
-                _updateableActorRemoveList.Add(actorToRemove);
+                // Queued only for an updating actor; a disabled one was queued when it was disabled.
+                if (actorToRemove.UpdateEnabled)
+                    _updateableActorRemoveList.Add(actorToRemove);
 
                 actorToRemove.OwningList = null;
                 actorToRemove.OnRemoveFromActorList();
@@ -186,9 +186,9 @@ namespace PrivaLix.Actor
         {
             if (changedActor.UpdateEnabled)
             {
-                // The add queue itself is not checked, so repeated enabling before an update can
-                // queue the same actor twice.
-                if (!_updateableActorList.Contains(changedActor))
+                // An actor disabled and enabled again before an update only leaves the removal
+                // queue; it is queued for addition only when it is not updating yet.
+                if (!_updateableActorRemoveList.Remove(changedActor) && !_updateableActorList.Contains(changedActor))
                     _updateableActorAddList.Add(changedActor);
             }
             else

@@ -90,12 +90,12 @@ namespace PrivaLix.Actor
         {
             get
             {
-                return (_digitSprites.Count <= 0) ? Color.White : _digitSprites[0].SpriteColor;
+                return (_digitSprites == null || _digitSprites.Count <= 0) ? Color.White : _digitSprites[0].SpriteColor;
             }
             set
             {
                 // set each digit sprite's color
-                for (int i = 0; i < _digitSprites.Count; i++)
+                for (int i = 0; _digitSprites != null && i < _digitSprites.Count; i++)
                 {
                     _digitSprites[i].SpriteColor = value;
                 }
@@ -177,8 +177,8 @@ namespace PrivaLix.Actor
         /// </summary>
         public void ReleaseCounterAssets()
         {
-            // only proceed if asset is owned by this actor
-            if (SpriteData.OwningIndex == null)
+            // only proceed if assets are set up and owned by this actor
+            if (SpriteData != null && SpriteData.OwningIndex == null)
             {
                 // Assets are released only while the base sprite has no owning spatial index.
                 // SpatialIndex.RemoveItem clears that reference.

@@ -161,7 +161,7 @@ namespace PrivaLix.Animation
                             // keep the current second at the duration... so that triggers that check if the duration has been passed can be run
                             _currentSeconds = keyframeDuration;
 
-                            _playState = SequencePlayState.Stopped;
+                            Stop();
 
                             break;
                         }
@@ -174,7 +174,8 @@ namespace PrivaLix.Animation
                 }
 
                 // update the current seconds based on how much we've processed and where we were.
-                _currentSeconds = prevKeyframeSeconds + deltaSecondsToProcess;
+                if (_playState != SequencePlayState.Stopped)
+                    _currentSeconds = prevKeyframeSeconds + deltaSecondsToProcess;
             }
         }
 

@@ -103,12 +103,11 @@ namespace PrivaLix.Animation
 		}
 
 		/// <summary>
-		/// A Tick that starts or stops a sequence changes _activeSequences during this foreach,
-		/// which makes the enumerator throw.
+		/// Ticks a copy of the active list, so a Tick may start or stop sequences.
 		/// </summary>
 		public void Update(float deltaSeconds)
 		{
-			foreach (Sequence activeSequence in _activeSequences)
+			foreach (Sequence activeSequence in _activeSequences.ToArray())
 			{
 				activeSequence.Tick(deltaSeconds);
 			}

@@ -10,6 +10,7 @@ namespace PrivaLix.Asset
     {
         public string AssetPath;
         public object LoadedObject;
+        public bool LoadFailed;
 
         public ContentLoaderJobBase(string assetPath)
         {

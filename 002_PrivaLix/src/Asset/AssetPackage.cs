@@ -46,11 +46,8 @@ namespace PrivaLix.Asset
         /// <param name="assetData"></param>
         public void AddAsset(string assetKey, object assetData)
         {
-            // If it's already there, remove it
-            object removedValue = GetAsset(assetKey);
-            // GetAsset cannot tell a missing key from one holding null. A key already stored with
-            // null is therefore not removed, and the Add below throws ArgumentException.
-            if (removedValue != null)
+            // If it's already there, remove it, even when it holds null
+            if (_assetMap.ContainsKey(assetKey))
             {
                 _assetMap.Remove(assetKey);
             }
@@ -162,16 +159,17 @@ namespace PrivaLix.Asset
             // Process itself accepts null; the null check here is what makes a missing asset
             // throw.
             if (obj == null) throw new ArgumentNullException("Object cannot be null");
-            return (T)Process(obj);
+            return (T)Process(obj, new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
         }
 
         /// <summary>
         /// Copies individual object.
         /// </summary>
         /// <param name="obj">Object to copy</param>
+        /// <param name="copies">Copies made so far, by source object, so a shared or cyclic reference is copied once</param>
         /// <returns>Copied object</returns>
         /// <exception cref="System.ArgumentException" />
-        private static object Process(object obj)
+        private static object Process(object obj, Dictionary<object, object> copies)
         {
             if (obj == null) return null;
 
@@ -184,18 +182,25 @@ namespace PrivaLix.Asset
                 return obj;
             }
 
+            object existingCopy;
+            if (copies.TryGetValue(obj, out existingCopy))
+                return existingCopy;
+
             // If it's an array, clone it and all elements in it
             if (type.IsArray)
             {
-                // The element type is looked up by name. Type.GetType without an assembly name
-                // only finds types in the calling assembly or mscorlib.
-                Type arrayType = Type.GetType(type.FullName.Replace("[]", string.Empty));
+                // A shallow clone keeps the element type and every dimension; each element is then
+                // copied, the last dimension counting fastest.
                 Array sourceArray = obj as Array;
-                Array destArray = Array.CreateInstance(arrayType, sourceArray.Length);
+                Array destArray = (Array)sourceArray.Clone();
+                copies.Add(obj, destArray);
+                int[] indices = new int[sourceArray.Rank];
 
                 for (int i = 0; i < sourceArray.Length; i++)
                 {
-                    destArray.SetValue(Process(sourceArray.GetValue(i)), i);
+                    for (int d = indices.Length - 1, rest = i; d >= 0; rest /= sourceArray.GetLength(d), d--)
+                        indices[d] = rest % sourceArray.GetLength(d);
+                    destArray.SetValue(Process(sourceArray.GetValue(indices), copies), indices);
                 }
 
                 return Convert.ChangeType(destArray, obj.GetType(), null);
@@ -207,13 +212,14 @@ namespace PrivaLix.Asset
                 // The object needs a parameterless constructor, otherwise Activator throws
                 // MissingMethodException. Value types always have one.
                 object copy = Activator.CreateInstance(obj.GetType());
+                copies.Add(obj, copy);
                 FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
                 foreach (FieldInfo field in fields)
                 {
                     var fieldValue = field.GetValue(obj);
                     // Null fields are skipped, so they keep whatever the constructor assigned.
                     if (fieldValue != null)
-                        field.SetValue(copy, Process(fieldValue));
+                        field.SetValue(copy, Process(fieldValue, copies));
                 }
 
                 return copy;

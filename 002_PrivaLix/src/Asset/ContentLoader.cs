@@ -80,10 +80,10 @@ namespace PrivaLix.Asset
                     {
                         ContentLoaderJobBase job = _jobList[0];
 
-                        if (job.LoadedObject != null)
+                        if (job.LoadedObject != null || job.LoadFailed)
                         {
                             // The callback runs on the thread calling Update, while the job list
-                            // lock is held.
+                            // lock is held. A failed job passes null.
                             job.OnLoadComplete(job.LoadedObject);
                             _jobList.Remove(job);
                         }
@@ -110,7 +110,15 @@ namespace PrivaLix.Asset
                 {
                     ContentLoaderJobBase job = _jobList[0];
 
-                    job.LoadAssetFromContentManager(_contentManager);
+                    try
+                    {
+                        job.LoadAssetFromContentManager(_contentManager);
+                    }
+                    catch (ContentLoadException)
+                    {
+                        // A missing or broken asset fails its job, so the queue goes on.
+                        job.LoadFailed = true;
+                    }
                 }
             }
         }

@@ -88,7 +88,7 @@ namespace PrivaLix.Input
 		/// </summary>
 		public InputMapping GetInputMapping(int playerIndex, string inputName)
 		{
-			if (playerIndex < _inputMap.Count)
+			if (playerIndex >= 0 && playerIndex < _inputMap.Count)
 			{
 				foreach (InputMapping mapping in _inputMap[playerIndex])
 				{

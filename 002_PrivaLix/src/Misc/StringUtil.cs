@@ -30,7 +30,7 @@ namespace PrivaLix.Misc
                 // A first word wider than wrapWidth emits a blank line before it, and an overlong
                 // word still gets a line to itself. Only spaces split words, and existing newlines
                 // are not measured separately.
-                if (measureFont.MeasureString(curLine + word).Length() > wrapWidth)
+                if (measureFont.MeasureString(curLine + word).X > wrapWidth)
                 {
                     returnString += curLine + "\n";
                     curLine = string.Empty;

@@ -113,10 +113,11 @@ namespace PrivaLix.Scene
         {
             _previousSceneSetName = _currentSceneSetName;
             _currentSceneSetName = setName;
-            // The set must be defined before it is selected. An unknown name leaves the current
-            // set null, and the next Update with any registered scene dereferences it. States
-            // defined later for an existing set are seen, because the same object is shared.
-            _sceneStateSets.TryGetValue(setName, out _currentStateSet);
+            // An unknown name starts an empty set, as DefineSceneState would, so every scene is
+            // taken down. States defined later for the set are seen, because the same object is
+            // shared.
+            if (!_sceneStateSets.TryGetValue(setName, out _currentStateSet))
+                _sceneStateSets.Add(setName, _currentStateSet = new GameSceneStateSet());
 
             // The next Update calls walk every scene toward this set's states.
             _stateSetUpToDate = false;

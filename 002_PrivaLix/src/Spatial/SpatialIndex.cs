@@ -256,7 +256,7 @@ namespace PrivaLix.Spatial
             // register it as always being in the overflow")
             int overflowCount = _overflowList.Count;
             // The caller's list is cleared before filling. An item listed in several cells that
-            // all meet the rect is added once per cell, so results can hold duplicates.
+            // all meet the rect is added once.
             // Rectangle.Intersects does not count rects that only touch at an edge.
             bool bIntersects = false;
 
@@ -291,7 +291,7 @@ namespace PrivaLix.Spatial
                         // check item intersection with the input collision rect
                         _gridList[cell].GridItems[item].BoundingRect.Intersects(ref collisionRect, out bIntersects);
 
-                        if (bIntersects)
+                        if (bIntersects && !intersectedItems.Contains(_gridList[cell].GridItems[item]))
                         {
                             // add to result list
                             intersectedItems.Add(_gridList[cell].GridItems[item]);

@@ -87,8 +87,10 @@ namespace PrivaLix.Sprite
         /// </summary>
         private void DisposeOfRenderTarget()
         {
-            // References are dropped without calling Dispose.
+            // The GPU resources are disposed before the references are dropped.
             _ScaleVector = Vector2.One;
+            if (_SpriteBatch != null) _SpriteBatch.Dispose();
+            if (_RenderTarget != null) _RenderTarget.Dispose();
             _SpriteBatch = null;
             _RenderTarget = null;
         }

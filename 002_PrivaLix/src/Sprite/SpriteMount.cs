@@ -62,6 +62,10 @@ namespace PrivaLix.Sprite
 
         public void UpdateSprite()
         {
+            // An unmounted sprite no longer follows a parent; the local values are only kept.
+            if (_parent == null)
+                return;
+
             // Rotates the local offset by the parent's rotation. For example, at a rotation of
             // pi/2 the offset (10, 0) becomes (0, 10).
             Vector2 offset = new Vector2(

@@ -36,7 +36,7 @@ namespace PrivaLix.Sprite
             _normalizedOrigin = normalizedOrigin;
             Scale = scale;
             SpriteColor = spriteColor;
-            _depth = depth;
+            Depth = depth;
             _spriteEffect = SpriteEffects.None;
             Size = SourceRect != null ? new Vector2(SourceRect.Value.Width, SourceRect.Value.Height) : new Vector2(Texture.Width, Texture.Height);
             _mounts = new List<SpriteMount>(0);
@@ -55,8 +55,8 @@ namespace PrivaLix.Sprite
             set
             {
                 _sourceRect = value;
-                // Only the origin follows the new rect; Size and the bounding rect are left
-                // unchanged.
+                // Size, the bounding rect and the origin follow the new rect.
+                Size = SourceRect != null ? new Vector2(SourceRect.Value.Width, SourceRect.Value.Height) : new Vector2(Texture.Width, Texture.Height);
                 UpdateOriginFromNormalizedOrigin();
             }
         }
@@ -130,12 +130,12 @@ namespace PrivaLix.Sprite
         }
 
         /// <summary>
-        /// Neither the origin nor the AABB size is recomputed here.
+        /// The origin and the AABB size follow the new region.
         /// </summary>
         public void SetTextureRegion(TextureRegion textureRegion)
         {
             Texture = textureRegion.Texture;
-            _sourceRect = textureRegion.SourceRect;
+            SourceRect = textureRegion.SourceRect;
         }
 
         /// <summary>

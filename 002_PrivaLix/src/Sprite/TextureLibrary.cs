@@ -258,8 +258,8 @@ namespace PrivaLix.Sprite
             foreach (KeyValuePair<String, TextureRegion> textureData in _textureRegionList)
             {
                 // A region counts as loading while it holds the default texture object without
-                // being the default region itself.
-                if ((textureData.Value != _defaultTexture) && (textureData.Value.Texture == _defaultTexture.Texture))
+                // being the default region itself. Without a content manager nothing loads.
+                if ((textureData.Value != _defaultTexture) && (_defaultTexture.Texture != null) && (textureData.Value.Texture == _defaultTexture.Texture))
                 {
                     return true;
                 }

@@ -23,12 +23,12 @@ namespace PrivaLix.Sprite
         }
 
         /// <summary>
-        /// Returns false and renders nothing when the source region is missing or the shaded name
-        /// is already taken. Repeat calls therefore reuse the first result.
+        /// Returns false and renders nothing when the source region or the shader is missing, or the
+        /// shaded name is already taken. Repeat calls therefore reuse the first result.
         /// </summary>
         public bool CreateShadedTexture(string textureName, Microsoft.Xna.Framework.Graphics.Effect pixelShader, string textureNameExtension)
         {
-            if (_textureLibrary.TextureRegionExists(textureName) == true)
+            if (_textureLibrary.TextureRegionExists(textureName) == true && pixelShader != null)
             {
                 // For example, "hero" with the extension "glow" gives "hero.glow".
                 string shadedTextureName = string.Format("{0}.{1}", textureName, textureNameExtension);
