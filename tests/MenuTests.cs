@@ -160,6 +160,20 @@ namespace Itano.Tests
             _game.UntilSceneSet("Title", "Title");
             Assert.Equal(GamerErrorStatus.None, CurrentProfileHandler.ErrorStatus);
             Assert.False(CurrentProfileHandler.GamerSignedIn());
+
+            // Back on the dialog takes its only button too.
+            File.Delete(Path.Combine(_game.SaveFolder, "Robot Legions", "robotSave.xml"));
+            _game.SignIn();
+            _game.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(_game.SaveFolder, "Robot Legions", "robotSave.xml"), "not a save");
+                CurrentProfileHandler.ReadGamerSaveData();
+                return 0;
+            });
+            _game.UntilSceneSet("ConfirmError", "ConfirmError");
+            _game.Press(Keys.Back);
+            _game.UntilSceneSet("Title", "Title");
+            Assert.Equal(GamerErrorStatus.None, CurrentProfileHandler.ErrorStatus);
             File.Delete(Path.Combine(_game.SaveFolder, "Robot Legions", "robotSave.xml"));
         }
     }

@@ -73,7 +73,10 @@ namespace Itano.Tests
         public void DefeatCountsADeathAndPaysHalf()
         {
             _game.SignIn();
+            int sequences = _game.Run(() => BriririoEngineComponent.Instance.SequenceUpdater.RegisteredSequenceCount);
             _game.StartLevel(2);
+            // The intro's animations leave the engine's updater along with the intro.
+            Assert.Equal(sequences, _game.Run(() => BriririoEngineComponent.Instance.SequenceUpdater.RegisteredSequenceCount));
             int deaths = 0, cash = 0;
             _game.Run(() =>
             {
@@ -86,6 +89,12 @@ namespace Itano.Tests
             _game.UntilSceneSet("Lose", "Lose");
             Assert.Equal(deaths + 1, RobotGlobals.SaveData.TimesKilled);
             Assert.Equal(cash + 50, RobotGlobals.SaveData.CurrentCash);
+
+            // Upgrades, the second button, leaves the defeat screen's grayscale behind.
+            _game.Press(Keys.Down);
+            _game.Press(Keys.Space);
+            _game.UntilSceneSet("UpgradesInGame", "Upgrades");
+            Assert.Equal("Standard", BriririoEngineComponent.Instance.PostProcessEffect.Shader.CurrentTechnique.Name);
         }
 
         [Fact]

@@ -144,24 +144,25 @@ namespace RobotLegionLib
 		}
 		
 		/// <summary>
-		/// A failed selection clears the profile, which sends the state back to BeginChooseStorage
-		/// and shows the selector again. Success marks prep Done before loading, because
-		/// ReadGamerSaveData only reads once GamerReadComplete is true.
+		/// A failed selection sends the state back to BeginChooseStorage and shows the selector
+		/// again. Success marks prep Done before loading, because ReadGamerSaveData only reads
+		/// once GamerReadComplete is true.
 		/// </summary>
 		private void StorageSelectionCompleted(IAsyncResult ar)
 		{
 			if (m_CurrentGamer != null)
 			{
+				bool bSelectionFailed = false;
 				try
 				{
 					m_CurrentStorageDevice = StorageDevice.EndShowSelector(ar);
 				}
 				catch (Exception e)
 				{
-					m_CurrentGamerProfile = null;
+					bSelectionFailed = true;
 				}
 				
-				if (m_CurrentGamerProfile == null)
+				if (bSelectionFailed)
 				{
 					m_GamerPrepStatus = GamerPrepStatus.BeginChooseStorage;
 				}
@@ -386,11 +387,11 @@ namespace RobotLegionLib
 				{
 					try
 					{								
-	                    // If Deserialize throws, the reader is not closed here, and the container
-	                    // is disposed afterwards.
-	                    TextReader reader = new StreamReader(container.OpenFile(filename, FileMode.Open));
-	                    result = (T)serializer.Deserialize(reader);
-	                    reader.Close();
+	                    // The reader is closed even when Deserialize throws.
+	                    using (TextReader reader = new StreamReader(container.OpenFile(filename, FileMode.Open)))
+	                    {
+	                        result = (T)serializer.Deserialize(reader);
+	                    }
 					}
 					catch (Exception e)
 					{	
@@ -442,9 +443,10 @@ namespace RobotLegionLib
 					{
 						XmlSerializer serializer = new XmlSerializer(saveDataItem.GetType());
 		                // Create truncates, so a shorter document leaves none of the old one behind.
-		                TextWriter writer = new StreamWriter(container.OpenFile(filename, FileMode.Create));
-		                serializer.Serialize(writer, saveDataItem);
-		                writer.Close();
+		                using (TextWriter writer = new StreamWriter(container.OpenFile(filename, FileMode.Create)))
+		                {
+		                    serializer.Serialize(writer, saveDataItem);
+		                }
 					}
 					catch (Exception e)
 					{

@@ -163,7 +163,7 @@ namespace RobotLegionLib.InGame
         {
             // Ends the charge once the robot is more than 60 units outside the level, which
             // returns it to WALKING.
-            return RobotGlobals.InGameMain.Battlefield.OutOfLevel(this, -60f);
+            return RobotGlobals.InGameMain.Battlefield.OutOfLevel(this, 60f);
         }
 
         #endregion

@@ -59,6 +59,8 @@ namespace RobotLegionLib.InGame
             {
                 _blackoutEnabled = value;
                 RestartBlackout();
+                // Turning blackout off closes the gaps again.
+                UpdateShielding();
             }
         }
 

@@ -577,6 +577,7 @@ namespace RobotLegionLib.InGame
             _legActor.Shielded = true;
             _legActor.BlackoutEnabled = true;
             _doDangerSummons = true;
+            _summoningTimer = 0.0f;
             _summoningTime = 6.0f;
         }
 

@@ -404,6 +404,8 @@ public class BossBulletActor : HomingBulletActor
         // Spiral motion is measured from the launch point, so this must be recorded after Position
         // is set, when the bullet joins the list.
         _oPos = Position;
+        // Only rockets home, whether the type is set before or after joining the list.
+        HomingEnabled = (_bulletType == BossBulletType.Rocket);
     }
 
     public override void Update(float deltaSeconds)

@@ -152,9 +152,9 @@ namespace RobotLegionLib.InGame
 			{
 				BehaviourUpdateTimer = BehaviourUpdateTimer - BehaviourUpdateInterval;
 
-				// Next interval is a random fraction of Min+Max, minus Min; e.g. Min 1 and Max 3
-				// give a value between -1 and 3.
-				BehaviourUpdateInterval = (float)RobotGlobals.RNG.NextDouble() * (_enemyParameter.BehaviourUpdateIntervalMin + _enemyParameter.BehaviourUpdateIntervalMax) - _enemyParameter.BehaviourUpdateIntervalMin;
+				// Next interval is Min plus a random fraction of Max-Min; e.g. Min 1 and Max 3
+				// give a value between 1 and 3.
+				BehaviourUpdateInterval = (float)RobotGlobals.RNG.NextDouble() * (_enemyParameter.BehaviourUpdateIntervalMax - _enemyParameter.BehaviourUpdateIntervalMin) + _enemyParameter.BehaviourUpdateIntervalMin;
 
 				// BehaviourHeroReactionChance is read as a percentage, 0 to 100.
 				if (RobotGlobals.RNG.Next(100) < _enemyParameter.BehaviourHeroReactionChance)

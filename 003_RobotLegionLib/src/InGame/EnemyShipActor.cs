@@ -224,8 +224,9 @@ namespace RobotLegionLib.InGame {
 			_stateTimer = 0.0f;
 			_lastFiredSalvoIndex = 0;
 			_targetPlayerFireTimer = 0.0f;
-			// Ships that target the player keep whatever curve is already set, and only a null
-			// curve makes them fire at the player directly.
+			// Ships that target the player drop any curve from an earlier use, so they fire at the
+			// player directly.
+			_firingCurve = null;
 			if (!_targetsPlayer)
 			{
 				// Requires the spawner to hold at least one fire curve, since Next(0, 0) returns 0
@@ -245,9 +246,9 @@ namespace RobotLegionLib.InGame {
 				float stateTimerRatio = MathHelper.Clamp(_stateTimer / SalvoFiringTime, 0.0f, 1.0f);
 				for (int salvoIndex = _lastFiredSalvoIndex; salvoIndex < SalvoSize * stateTimerRatio; ++salvoIndex)
 				{
-					// With a salvo size of 1 the divisor is 0, giving NaN for index 0; with 5 the
-					// ratios are 0, 0.25, 0.5, 0.75 and 1.
-					float curveXRatio = salvoIndex / (float)(_salvoSize - 1);
+					// A salvo size of 1 fires at ratio 0; with 5 the ratios are 0, 0.25, 0.5, 0.75
+					// and 1.
+					float curveXRatio = salvoIndex / (float)Math.Max(_salvoSize - 1, 1);
 					float xPos = MathHelper.Lerp(SalvoStartX, SalvoEndX, curveXRatio);
 					float yRatio = _firingCurve.Evaluate(xPos);
 					// The curve maps the sweep's X to a Y ratio, and both are scaled to the attack

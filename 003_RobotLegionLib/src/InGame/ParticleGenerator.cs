@@ -80,6 +80,10 @@ namespace RobotLegionLib.InGame
             {
                 particle.Deactivate();
             }
+            foreach (T particle in _newLiveParticlesThisFrame)
+            {
+                particle.Deactivate();
+            }
         }
 
         /// <summary>

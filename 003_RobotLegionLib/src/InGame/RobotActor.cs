@@ -237,7 +237,7 @@ namespace RobotLegionLib.InGame
 				string revealerBehaviorAssetName = "RobotRevealerBehavior";
 				BehaviorNode revealerBehavior = _assetPackage.GetAssetCopy<BehaviorNode>(revealerBehaviorAssetName);
 
-				revealerBehavior.InstantiateSequencesFromAssetLinks(this, RobotGlobals.InGameMain.SequenceUpdater, _assetPackage);
+				revealerBehavior.InstantiateSequencesFromAssetLinks(_revealer, RobotGlobals.InGameMain.SequenceUpdater, _assetPackage);
 
 				SetPropertyFromTextureSequenceNode revealerNode = revealerBehavior.GetFirstNodeByName("RevealerNode") as SetPropertyFromTextureSequenceNode;
 				// Revealer animation is played at double speed.

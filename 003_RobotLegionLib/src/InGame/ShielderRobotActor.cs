@@ -66,6 +66,7 @@ namespace RobotLegionLib.InGame
             // Every spawn starts unshielded, with a first gap of 1 to 2 seconds.
             _shielded = false;
             _shieldMount.Visibility = _shielded;
+            _shieldCounter = 0.0f;
             _shieldTime = (float)RobotGlobals.RNG.NextDouble() + 1.0f;
         }
 

@@ -98,13 +98,20 @@ namespace RobotLegionLib.InGame
             BriririoEngineComponent.Instance.PhysicsUpdater.UnregisterPhysicsLink(_slicingCollisionPhysicsLink);
 
             base.OnReleaseByPool();
+
+            // The sword body lives as long as the pooled robot, like the robot's own body.
+            BriririoEngineComponent.Instance.PhysicsUpdaterBox2D.World.DestroyBody(_slicingCollisionFixture.GetBody());
         }
 
         public override void OnAddToActorList()
         {
             base.OnAddToActorList();
 
+            // A robot removed while slicing comes back in the normal phase.
             _bSlicing = false;
+            _robotParameter.MovementSpeed = _baseMovementSpeed;
+            _enemyParameter.TouchDamage = _baseTouchDamage;
+            _swordSpriteMount.Sprite.SetTextureRegion(_swordOffTexture);
             // Each phase lasts between 2.5 and 3.5 seconds.
             _slicingTime = (float)RobotGlobals.RNG.NextDouble() * 1 + 2.5f;
             // A random starting point staggers robots spawned together. The first switch always
@@ -116,7 +123,6 @@ namespace RobotLegionLib.InGame
 
         public override void OnRemoveFromActorList()
         {
-            BriririoEngineComponent.Instance.PhysicsUpdaterBox2D.World.DestroyBody(_slicingCollisionFixture.GetBody());
             _slicingCollisionFixture.GetBody().SetActive(false);
 
             base.OnRemoveFromActorList();

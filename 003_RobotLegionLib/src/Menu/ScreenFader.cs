@@ -87,7 +87,8 @@ namespace RobotLegionLib.Menu
                     alphaDiff *= -1;
                 }
 
-                _faderAlpha = MathHelper.Clamp(_faderAlpha + alphaDiff, 0.0f, 1.0f);
+                // Kept between the current alpha and the target, so the last step lands on it.
+                _faderAlpha = MathHelper.Clamp(_faderAlpha + alphaDiff, MathHelper.Min(_faderAlpha, _targetAlpha), MathHelper.Max(_faderAlpha, _targetAlpha));
                 UpdateQuadColor();
             }
         }

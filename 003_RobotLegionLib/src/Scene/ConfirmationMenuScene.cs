@@ -179,8 +179,13 @@ namespace RobotLegionLib.Scene
 
         protected override bool OnBackButtonPressed()
         {
-            // Back acts as "No", but it is not limited to non-error dialogs; an error dialog goes
-            // to its reject set too.
+            // Back acts as "No". An error dialog has only its OK button, so Back takes it and the
+            // error is cleared as on OK.
+            if (IsErrorScene())
+            {
+                OnDecisionDelegate(new MenuItem("Yes", null));
+                return true;
+            }
             BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet(RejectSceneSet());
             return true;
         }

@@ -215,6 +215,8 @@ namespace RobotLegionLib.Scene
         protected override void OnDeactivated()
         {
             base.OnDeactivated();
+            // The grayscale shader belongs to this screen alone.
+            RobotGlobals.SetScreenShader(ScreenShader.Standard);
         }
 
         protected override string GetLevelButtonTitle()

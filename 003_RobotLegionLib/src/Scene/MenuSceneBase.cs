@@ -169,6 +169,7 @@ namespace RobotLegionLib.Scene
                 menuItem.DisposeOfAssets();
                 BriririoEngineComponent.Instance.ActorList.RemoveActor(menuItem.DisplayActor);
             }
+            _menuItems.Clear();
 
             if (_menuActor != null)
             {
@@ -180,11 +181,11 @@ namespace RobotLegionLib.Scene
                 BriririoEngineComponent.Instance.HudSpriteIndex.RemoveItem(spriteActor.SpriteData);
 
                 // Sprite actors may have no behavior; frame and counter sprites never get one
-                // here. This unregisters from the in-game updater, while SetupAnimatedSpriteActor
-                // registers with the engine's updater.
+                // here. This unregisters from the engine's updater, where SetupAnimatedSpriteActor
+                // registers them.
                 if (spriteActor.Behavior != null)
                 {
-                    spriteActor.Behavior.UnregisterNodesFromUpdater(RobotGlobals.InGameMain.SequenceUpdater);
+                    spriteActor.Behavior.UnregisterNodesFromUpdater(BriririoEngineComponent.Instance.SequenceUpdater);
                 }
                 BriririoEngineComponent.Instance.ActorList.RemoveActor(spriteActor);
             }
@@ -326,8 +327,8 @@ namespace RobotLegionLib.Scene
             {
                 SpriteRenderingData dropShadowSpriteData = SpriteRenderingData.Create(spatialType, BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(textureName), spritePos + dropShadowAmount, 1.0f, depth + 0.001f);
 
-                // The shadow goes straight into the HUD index and is not added to _sprites, so
-                // OnDeactivated does not remove it.
+                // The shadow goes straight into the HUD index and is not added to _sprites; it
+                // leaves the index with the text sprite it is mounted on.
                 BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(dropShadowSpriteData);
                 dropShadowSpriteData.SpriteColor = Color.Black;
                 textSpriteData.Mount(dropShadowSpriteData);

@@ -36,6 +36,8 @@ namespace RobotLegionLib.Scene
         protected override void OnDeactivated()
         {
             base.OnDeactivated();
+            // The sepia shader belongs to this screen alone.
+            RobotGlobals.SetScreenShader(ScreenShader.Standard);
         }
 
         #endregion // MenuSceneBase Implementation

@@ -109,6 +109,7 @@ namespace RobotLegionLib.Sound
                 // Blocks the calling thread for about 10 ms each time music changes.
                 Thread.Sleep(10);
                 cue.Stop(AudioStopOptions.Immediate);
+                _lastMusic = SoundDefs.None;
             }
         }
 
