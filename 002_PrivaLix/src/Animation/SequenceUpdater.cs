@@ -11,6 +11,7 @@ namespace PrivaLix.Animation
 	{
 		private List<Sequence> _registeredSequences;
 		private List<Sequence> _activeSequences;
+		private List<Sequence> _activeSequencesBeingTicked;
 
 		public TextureLibrary TextureLibrary;
 
@@ -18,6 +19,7 @@ namespace PrivaLix.Animation
 		{
 			_registeredSequences = new List<Sequence>(initialCapacity);
 			_activeSequences = new List<Sequence>(initialCapacity);
+			_activeSequencesBeingTicked = new List<Sequence>(initialCapacity);
 		}
 
 		public int RegisteredSequenceCount { get { return _registeredSequences.Count; } }
@@ -103,14 +105,17 @@ namespace PrivaLix.Animation
 		}
 
 		/// <summary>
-		/// Ticks a copy of the active list, so a Tick may start or stop sequences.
+		/// Ticks a copy of the active list, so a Tick may start or stop sequences. The copy is
+		/// kept between updates, as ActorList does with its state changes.
 		/// </summary>
 		public void Update(float deltaSeconds)
 		{
-			foreach (Sequence activeSequence in _activeSequences.ToArray())
+			_activeSequencesBeingTicked.AddRange(_activeSequences);
+			foreach (Sequence activeSequence in _activeSequencesBeingTicked)
 			{
 				activeSequence.Tick(deltaSeconds);
 			}
+			_activeSequencesBeingTicked.Clear();
 		}
 	}
 }
