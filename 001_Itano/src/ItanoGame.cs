@@ -1,10 +1,7 @@
-using System;
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using PrivaLix;
-using PrivaLix.Debug;
 using PrivaLix.Input;
 using PrivaLix.Scene;
 using RobotLegionLib;
@@ -70,8 +67,7 @@ namespace Itano
             base.Initialize();
             // XNA runs Initialize on components already in the collection when base.Initialize
             // runs, so this component is added only afterwards.
-            GamerServicesComponent gamerServicesComponent = new GamerServicesComponent(this);
-            Components.Add(gamerServicesComponent);
+            Components.Add(new GamerServicesComponent(this));
 
             // set up the sound system
             SoundSystem.Initialize();
