@@ -11,7 +11,7 @@ namespace PrivaLix.Misc
         {
             // Result is in radians from -pi to pi, measured from the positive X axis; a zero
             // vector gives 0.
-            return (float)Math.Atan2((double)inVector.Y, (double)inVector.X);
+            return (float)Math.Atan2(inVector.Y, inVector.X);
         }
 
         public static Vector2 RotateVector2(this Vector2 sourceVector, float radians)

@@ -181,8 +181,8 @@ namespace PrivaLix.Spatial
             float height = _size.Y * _scale.Y;
             // Extents of the rotated box: a 20x10 box at 90 degrees gives 10x20; at 45 degrees
             // both sides are about (10+20)*0.707 = 21.2.
-            float boundingWidth = height * (float)Math.Abs(sinRotation) + width * (float)Math.Abs(cosRotation);
-            float boundingHeight = height * (float)Math.Abs(cosRotation) + width * (float)Math.Abs(sinRotation);
+            float boundingWidth = height * Math.Abs(sinRotation) + width * Math.Abs(cosRotation);
+            float boundingHeight = height * Math.Abs(cosRotation) + width * Math.Abs(sinRotation);
 
             // Each value is rounded separately. E.g. a 21.2-wide box at X 0 gives X = round(-10.6)
             // = -11 and width 21.

@@ -262,8 +262,8 @@ namespace PrivaLix.Spatial
 
             for (int i = 0; i < overflowCount; i++)
             {
-                Rectangle BoundingRect = _overflowList[i].BoundingRect;
-                BoundingRect.Intersects(ref collisionRect, out bIntersects);
+                Rectangle boundingRect = _overflowList[i].BoundingRect;
+                boundingRect.Intersects(ref collisionRect, out bIntersects);
 
                 if (bIntersects)
                 {

@@ -144,9 +144,7 @@ namespace PrivaLix.Sprite
         public bool TextureRegionExists(String textureName)
         {
             TextureRegion textureRegion;
-            bool textureExists = _textureRegionList.TryGetValue(textureName, out textureRegion);
-
-            return textureExists;
+            return _textureRegionList.TryGetValue(textureName, out textureRegion);
         }
 
         public void ClearTextureLoadingCache()

@@ -152,11 +152,11 @@ namespace PrivaLix.Sprite
                         }
                     }
 
-                    dropShadowOffset.X = (float)System.Math.Abs(shadowNegativeExtents.X);
-                    dropShadowOffset.Y = (float)System.Math.Abs(shadowNegativeExtents.Y);
+                    dropShadowOffset.X = System.Math.Abs(shadowNegativeExtents.X);
+                    dropShadowOffset.Y = System.Math.Abs(shadowNegativeExtents.Y);
 
-                    dropShadowSize.X = (float)System.Math.Abs(shadowNegativeExtents.X) + (float)System.Math.Abs(shadowPositiveExtents.X);
-                    dropShadowSize.Y = (float)System.Math.Abs(shadowNegativeExtents.Y) + (float)System.Math.Abs(shadowPositiveExtents.Y);
+                    dropShadowSize.X = System.Math.Abs(shadowNegativeExtents.X) + System.Math.Abs(shadowPositiveExtents.X);
+                    dropShadowSize.Y = System.Math.Abs(shadowNegativeExtents.Y) + System.Math.Abs(shadowPositiveExtents.Y);
                 }
 
                 // create a render target of the desired size
