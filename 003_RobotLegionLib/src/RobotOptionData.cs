@@ -19,41 +19,41 @@ namespace RobotLegionLib
     public RobotOptionData()
     {
       // Commit right after the defaults so a new instance starts with nothing pending.
-      this.RestoreDefaults();
-      this.CommitValues();
+      RestoreDefaults();
+      CommitValues();
     }
 
     public float SoundVolume
     {
-      get => this._pendingSoundVolume;
+      get => _pendingSoundVolume;
       set
       {
-        this._pendingSoundVolume = MathHelper.Clamp(value, 0.0f, 1f);
-        this.ApplyVolumeSettings();
+        _pendingSoundVolume = MathHelper.Clamp(value, 0.0f, 1f);
+        ApplyVolumeSettings();
       }
     }
 
     public float MusicVolume
     {
-      get => this._pendingMusicVolume;
+      get => _pendingMusicVolume;
       set
       {
-        this._pendingMusicVolume = MathHelper.Clamp(value, 0.0f, 1f);
-        this.ApplyVolumeSettings();
+        _pendingMusicVolume = MathHelper.Clamp(value, 0.0f, 1f);
+        ApplyVolumeSettings();
       }
     }
 
     public bool RumbleEnabled
     {
-      get => this._pendingRumbleEnabled;
-      set => this._pendingRumbleEnabled = value;
+      get => _pendingRumbleEnabled;
+      set => _pendingRumbleEnabled = value;
     }
 
     public void RestoreDefaults()
     {
-      this.SoundVolume = 1f;
-      this.MusicVolume = 1f;
-      this.RumbleEnabled = true;
+      SoundVolume = 1f;
+      MusicVolume = 1f;
+      RumbleEnabled = true;
     }
 
     /// <summary>
@@ -61,16 +61,16 @@ namespace RobotLegionLib
     /// </summary>
     public bool HasPendingCommits()
     {
-      if ((double)this._pendingSoundVolume == (double)this._soundVolume && (double)this._pendingMusicVolume == (double)this._musicVolume)
-        return this._pendingRumbleEnabled != this._rumbleEnabled;
+      if (_pendingSoundVolume == _soundVolume && _pendingMusicVolume == _musicVolume)
+        return _pendingRumbleEnabled != _rumbleEnabled;
       return true;
     }
 
     public void CommitValues()
     {
-      this._soundVolume = this._pendingSoundVolume;
-      this._musicVolume = this._pendingMusicVolume;
-      this._rumbleEnabled = this._pendingRumbleEnabled;
+      _soundVolume = _pendingSoundVolume;
+      _musicVolume = _pendingMusicVolume;
+      _rumbleEnabled = _pendingRumbleEnabled;
     }
 
     /// <summary>
@@ -79,16 +79,16 @@ namespace RobotLegionLib
     /// </summary>
     public void CancelPendingValues()
     {
-      this._pendingSoundVolume = this._soundVolume;
-      this._pendingMusicVolume = this._musicVolume;
-      this._pendingRumbleEnabled = this._rumbleEnabled;
-      this.ApplyVolumeSettings();
+      _pendingSoundVolume = _soundVolume;
+      _pendingMusicVolume = _musicVolume;
+      _pendingRumbleEnabled = _rumbleEnabled;
+      ApplyVolumeSettings();
     }
 
     private void ApplyVolumeSettings()
     {
-      SoundSystem.AdjustVolume("Default", this._pendingSoundVolume);
-      SoundSystem.AdjustVolume("Music", this._pendingMusicVolume);
+      SoundSystem.AdjustVolume("Default", _pendingSoundVolume);
+      SoundSystem.AdjustVolume("Music", _pendingMusicVolume);
     }
   }
 }

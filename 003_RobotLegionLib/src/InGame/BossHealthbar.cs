@@ -17,54 +17,54 @@ namespace RobotLegionLib.InGame
 
     public void Initialize(SpriteRenderingData bgSprite, MeterSpriteActor bossHealthbar, TextureRegion bossHealthbarTexture2, SpriteRenderingData labelSprite, CounterSpriteActor healthCounter, SpriteRenderingData counterPercent)
     {
-      this._hudBG = bgSprite;
-      this._healthBar = bossHealthbar;
-      this._healthBar.MeterValue = 1f;
-      this._healthBarTexture2 = bossHealthbarTexture2;
-      this._labelSprite = labelSprite;
-      this._healthCounter = healthCounter;
-      this._healthCounter.SetValue(100);
-      this._counterPercent = counterPercent;
+      _hudBG = bgSprite;
+      _healthBar = bossHealthbar;
+      _healthBar.MeterValue = 1f;
+      _healthBarTexture2 = bossHealthbarTexture2;
+      _labelSprite = labelSprite;
+      _healthCounter = healthCounter;
+      _healthCounter.SetValue(100);
+      _counterPercent = counterPercent;
       // Stays hidden until Show is called.
-      this.Hide();
+      Hide();
     }
 
     public void Show()
     {
-      this._hudBG.Visibility = true;
-      this._healthBar.SpriteData.Visibility = true;
-      this._labelSprite.Visibility = true;
-      this._healthCounter.SpriteData.Visibility = true;
-      this._counterPercent.Visibility = true;
+      _hudBG.Visibility = true;
+      _healthBar.SpriteData.Visibility = true;
+      _labelSprite.Visibility = true;
+      _healthCounter.SpriteData.Visibility = true;
+      _counterPercent.Visibility = true;
     }
 
     public void Hide()
     {
-      this._hudBG.Visibility = false;
-      this._healthBar.SpriteData.Visibility = false;
-      this._labelSprite.Visibility = false;
-      this._healthCounter.SpriteData.Visibility = false;
-      this._counterPercent.Visibility = false;
+      _hudBG.Visibility = false;
+      _healthBar.SpriteData.Visibility = false;
+      _labelSprite.Visibility = false;
+      _healthCounter.SpriteData.Visibility = false;
+      _counterPercent.Visibility = false;
     }
 
     public void UpdateBossMeter(BossRobotActor bossRobot)
     {
       // Half the max HP; with 1000 max HP it is 500.
-      int num = bossRobot.MaxHp / 2;
-      if (bossRobot.CurrentHp > num)
+      int halfMaxHp = bossRobot.MaxHp / 2;
+      if (bossRobot.CurrentHp > halfMaxHp)
       {
         // In the first half the bar drains from full to empty: 750 of 1000 HP shows 0.5.
-        this._healthBar.MeterValue = (float) (bossRobot.CurrentHp - num) / (float) num;
+        _healthBar.MeterValue = (float)(bossRobot.CurrentHp - halfMaxHp) / halfMaxHp;
       }
       else
       {
         // In the second half the bar swaps to the second texture and fills again from the HP left:
         // 250 of 1000 shows 0.5.
-        this._healthBar.SpriteData.SetTextureRegion(this._healthBarTexture2);
-        this._healthBar.MeterValue = (float) bossRobot.CurrentHp / (float) num;
+        _healthBar.SpriteData.SetTextureRegion(_healthBarTexture2);
+        _healthBar.MeterValue = (float)bossRobot.CurrentHp / halfMaxHp;
       }
       // The counter shows the current bar's fill, not overall health, so it runs 100 to 0 twice.
-      this._healthCounter.SetValue((int) ((double) this._healthBar.MeterValue * 100.0));
+      _healthCounter.SetValue((int)(_healthBar.MeterValue * 100.0));
     }
   }
 }

@@ -21,43 +21,43 @@ namespace RobotLegionLib.InGame
 
     public void Initialize(RobotActor heroRobot)
     {
-      this._heroRobot = heroRobot;
-      float width = (float) BriririoEngineComponent.Instance.Game.GraphicsDevice.PresentationParameters.BackBufferWidth;
-      float height = (float) BriririoEngineComponent.Instance.Game.GraphicsDevice.PresentationParameters.BackBufferHeight;
+      _heroRobot = heroRobot;
+      float width = BriririoEngineComponent.Instance.Game.GraphicsDevice.PresentationParameters.BackBufferWidth;
+      float height = BriririoEngineComponent.Instance.Game.GraphicsDevice.PresentationParameters.BackBufferHeight;
       // X and Y hold the left and right edges of the dead zone; at 1280 wide that is 512 and 768,
       // the middle 20 percent of the screen.
-      this._SafeWidth = new Vector2(width * 0.4f, width - width * 0.4f);
-      this._SafeHeight = new Vector2(height * 0.4f, height - height * 0.4f);
-      BriririoEngineComponent.Instance.SpriteRenderer.GetActiveCamera().Zoom = 1.25f;
+      _SafeWidth = new Vector2(width * CAMERA_SAFE_AREA_AMOUNT, width - width * CAMERA_SAFE_AREA_AMOUNT);
+      _SafeHeight = new Vector2(height * CAMERA_SAFE_AREA_AMOUNT, height - height * CAMERA_SAFE_AREA_AMOUNT);
+      BriririoEngineComponent.Instance.SpriteRenderer.GetActiveCamera().Zoom = DEFAULT_CAMERA_ZOOM;
     }
 
     public void Update(float deltaSeconds)
     {
       Camera activeCamera = BriririoEngineComponent.Instance.SpriteRenderer.GetActiveCamera();
       // The hero is compared in screen space, so the dead zone holds at any zoom.
-      Vector2 heroScreenPosition = Vector2.Transform(this._heroRobot.Position, activeCamera.TransformationMatrix);
+      Vector2 heroScreenPosition = Vector2.Transform(_heroRobot.Position, activeCamera.TransformationMatrix);
       Vector2 targetPosition = activeCamera.Position;
       // The camera only moves by how far the hero is outside the dead zone.
-      if ((double) heroScreenPosition.X < (double) this._SafeWidth.X)
-        targetPosition.X += heroScreenPosition.X - this._SafeWidth.X;
-      else if ((double) heroScreenPosition.X > (double) this._SafeWidth.Y)
-        targetPosition.X += heroScreenPosition.X - this._SafeWidth.Y;
-      if ((double) heroScreenPosition.Y < (double) this._SafeHeight.X)
-        targetPosition.Y += heroScreenPosition.Y - this._SafeHeight.X;
-      else if ((double) heroScreenPosition.Y > (double) this._SafeHeight.Y)
-        targetPosition.Y += heroScreenPosition.Y - this._SafeHeight.Y;
+      if (heroScreenPosition.X < _SafeWidth.X)
+        targetPosition.X += heroScreenPosition.X - _SafeWidth.X;
+      else if (heroScreenPosition.X > _SafeWidth.Y)
+        targetPosition.X += heroScreenPosition.X - _SafeWidth.Y;
+      if (heroScreenPosition.Y < _SafeHeight.X)
+        targetPosition.Y += heroScreenPosition.Y - _SafeHeight.X;
+      else if (heroScreenPosition.Y > _SafeHeight.Y)
+        targetPosition.Y += heroScreenPosition.Y - _SafeHeight.Y;
       Vector2 shakeOffset = Vector2.Zero;
-      if ((double) this._shakeSeconds > 0.0)
+      if (_shakeSeconds > 0.0)
       {
-        this._shakeSeconds -= deltaSeconds;
+        _shakeSeconds -= deltaSeconds;
         // Random.Next's upper bound is exclusive, so the offset runs from -strength to strength-1.
-        shakeOffset = new Vector2((float) RobotGlobals.RNG.Next(-this._shakeStrength, this._shakeStrength), (float) RobotGlobals.RNG.Next(-this._shakeStrength, this._shakeStrength));
+        shakeOffset = new Vector2(RobotGlobals.RNG.Next(-_shakeStrength, _shakeStrength), RobotGlobals.RNG.Next(-_shakeStrength, _shakeStrength));
       }
       Vector2 desiredPosition = targetPosition + shakeOffset;
       if (desiredPosition != activeCamera.Position)
       {
         // At 60 frames per second this closes about 6.7 percent of the gap each frame.
-        float amount = 4f * deltaSeconds;
+        float amount = CAMERA_MOVEMENT_SPEED * deltaSeconds;
         // The shake offset is added after the lerp as well as to the target, so it shows at full
         // size.
         activeCamera.Position = shakeOffset + new Vector2(MathHelper.Lerp(activeCamera.Position.X, desiredPosition.X, amount), MathHelper.Lerp(activeCamera.Position.Y, desiredPosition.Y, amount));
@@ -70,10 +70,10 @@ namespace RobotLegionLib.InGame
     /// </summary>
     public void SetShake(float shakeSeconds, int shakeStrength)
     {
-      if ((double) this._shakeSeconds > 0.0)
+      if (_shakeSeconds > 0.0)
         return;
-      this._shakeSeconds = shakeSeconds;
-      this._shakeStrength = shakeStrength;
+      _shakeSeconds = shakeSeconds;
+      _shakeStrength = shakeStrength;
     }
 
     /// <summary>

@@ -1,5 +1,4 @@
 using PrivaLix;
-using PrivaLix.Actor;
 using PrivaLix.Asset;
 using PrivaLix.Misc;
 using PrivaLix.Sprite;
@@ -18,7 +17,7 @@ namespace RobotLegionLib.InGame
     public OilerRobotActor(PlayerRobotActor heroRobot, Pool<EnemyRobotActor> owningPool, EnemySpawner owningSpawner, EnemyType enemyType, AssetPackage assetPackage, Pool<ExplosionActor> explosionPool, Pool<CashActor> cashPool, SparkGenerator sparkGenerator, Pool<PuddleActor> puddlePool, SparkGenerator fizzleGenerator)
       : base(heroRobot, owningPool, owningSpawner, enemyType, assetPackage, explosionPool, cashPool, sparkGenerator, fizzleGenerator)
     {
-      this._puddlePool = puddlePool;
+      _puddlePool = puddlePool;
     }
 
     public override void OnAddToActorList()
@@ -26,46 +25,46 @@ namespace RobotLegionLib.InGame
       base.OnAddToActorList();
       // The first puddle comes 5 to 6 seconds after spawn, at random, so oilers spawned together
       // do not drop in step.
-      this._puddleSpamTimer = (float) RobotGlobals.RNG.NextDouble() * 1f + 5f;
+      _puddleSpamTimer = (float)RobotGlobals.RNG.NextDouble() + 5f;
     }
 
     protected override void Update_IDLE(float deltaSeconds)
     {
       base.Update_IDLE(deltaSeconds);
-      this.UpdatePuddleLaying(deltaSeconds);
+      UpdatePuddleLaying(deltaSeconds);
     }
 
     protected override void Update_WALKING(float deltaSeconds)
     {
       base.Update_WALKING(deltaSeconds);
-      this.UpdatePuddleLaying(deltaSeconds);
+      UpdatePuddleLaying(deltaSeconds);
     }
 
     private void UpdatePuddleLaying(float deltaSeconds)
     {
-      this._puddleSpamTimer -= deltaSeconds;
-      if ((double) this._puddleSpamTimer > 0.0)
+      _puddleSpamTimer -= deltaSeconds;
+      if (_puddleSpamTimer > 0.0)
         return;
       // Puddles laid while moving last 2.5 seconds; the one dropped on death lasts 8.
-      this.SpawnPuddle(2.5f);
+      SpawnPuddle(2.5f);
       // The next puddle again comes 5 to 6 seconds later.
-      this._puddleSpamTimer = (float) RobotGlobals.RNG.NextDouble() * 1f + 5f;
+      _puddleSpamTimer = (float)RobotGlobals.RNG.NextDouble() + 5f;
     }
 
     protected override void EnterState_DEAD()
     {
       base.EnterState_DEAD();
-      this.SpawnPuddle(8f);
+      SpawnPuddle(8f);
     }
 
     private void SpawnPuddle(float activeTime)
     {
-      PuddleActor puddleActor = this._puddlePool.GetFreeItem();
-      puddleActor.Position = this.Position;
-      puddleActor.HeroRobot = this._heroRobot;
+      PuddleActor puddleActor = _puddlePool.GetFreeItem();
+      puddleActor.Position = Position;
+      puddleActor.HeroRobot = _heroRobot;
       puddleActor.ActiveSeconds = activeTime;
       // The puddle is put in the level's actor list, so it lives on after the oiler dies.
-      RobotGlobals.InGameMain.ActorList.AddActor((Actor) puddleActor);
+      RobotGlobals.InGameMain.ActorList.AddActor(puddleActor);
     }
   }
 }

@@ -19,16 +19,15 @@ namespace RobotLegionLib.InGame
     protected override BulletActor CreateBullet()
     {
       // The hero is passed as the homing target.
-      HomingBulletActor homingBulletActor = new HomingBulletActor(this._bulletPool, this._assetNameBase, this._assetPackage, (RobotActor) this._heroRobot, 30f, this._fizzleGenerator);
-      return (BulletActor) homingBulletActor;
+      return new HomingBulletActor(_bulletPool, _assetNameBase, _assetPackage, _heroRobot, 30f, _fizzleGenerator);
     }
 
     public void FireTwin()
     {
       // The two shots leave from mirrored muzzle offsets, turned 27 degrees to either side of the
       // robot's facing.
-      this.SpawnBullet(MathUtil.RotateVector2(new Vector2(20f, -10f), this.SpriteData.Rotation - MathHelper.ToRadians(27f)));
-      this.SpawnBullet(MathUtil.RotateVector2(new Vector2(20f, 10f), this.SpriteData.Rotation + MathHelper.ToRadians(27f)));
+      SpawnBullet(MathUtil.RotateVector2(new Vector2(20f, -10f), SpriteData.Rotation - MathHelper.ToRadians(27f)));
+      SpawnBullet(MathUtil.RotateVector2(new Vector2(20f, 10f), SpriteData.Rotation + MathHelper.ToRadians(27f)));
     }
   }
 }

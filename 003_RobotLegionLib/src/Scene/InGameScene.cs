@@ -1,3 +1,5 @@
+using PrivaLix;
+using PrivaLix.Scene;
 using RobotLegionLib.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
@@ -8,14 +10,14 @@ namespace RobotLegionLib.Scene
   /// <summary>
   /// The playing scene: loads the level, runs it, and leaves for pause, victory or defeat.
   /// </summary>
-  public class InGameScene : PrivaLix.Scene.GameScene
+  public class InGameScene : GameScene
   {
     private InGameExitTarget _exitTarget;
 
     public InGameScene()
     {
-      this._hasActivationTransition = true;
-      this._hasDeactivationTransition = true;
+      _hasActivationTransition = true;
+      _hasDeactivationTransition = true;
     }
 
     protected override void StartLoading()
@@ -65,34 +67,34 @@ namespace RobotLegionLib.Scene
       base.OnDeactivated();
       // Stats are applied only when the level ended; Victory marks them as a win. A pause ends
       // nothing.
-      if (this._exitTarget == InGameExitTarget.Unknown || this._exitTarget == InGameExitTarget.Pause)
+      if (_exitTarget == InGameExitTarget.Unknown || _exitTarget == InGameExitTarget.Pause)
         return;
-      RobotGlobals.SaveData.ApplySessionStats(RobotGlobals.InGameMain.SessionStats, this._exitTarget == InGameExitTarget.Victory);
+      RobotGlobals.SaveData.ApplySessionStats(RobotGlobals.InGameMain.SessionStats, _exitTarget == InGameExitTarget.Victory);
     }
 
     protected override void UpdateActivated(float deltaSeconds)
     {
       RobotGlobals.InGameMain.Update(deltaSeconds);
       // The system guide opening counts as a pause.
-      if (Guide.IsVisible || PrivaLix.BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "Pause"))
+      if (Guide.IsVisible || BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "Pause"))
       {
-        this._exitTarget = InGameExitTarget.Pause;
-        PrivaLix.BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Pause");
+        _exitTarget = InGameExitTarget.Pause;
+        BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Pause");
       }
       // Checked after the pause test, so in the same frame victory or defeat wins over a pause
       // request.
       if (RobotGlobals.InGameMain.IsLevelComplete())
       {
-        this._exitTarget = InGameExitTarget.Victory;
+        _exitTarget = InGameExitTarget.Victory;
         RobotGlobals.InGameMain.HeroRobot.MarkVictory();
-        PrivaLix.BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Victory");
+        BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Victory");
       }
       else
       {
         if (RobotGlobals.InGameMain.IsHeroAlive())
           return;
-        this._exitTarget = InGameExitTarget.Lose;
-        PrivaLix.BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Lose");
+        _exitTarget = InGameExitTarget.Lose;
+        BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet("Lose");
       }
     }
 
@@ -102,7 +104,7 @@ namespace RobotLegionLib.Scene
       RobotGlobals.InGameMain.Update(deltaSeconds);
       // A loss holds for 1.5 seconds and a victory for 2.5 before the switch; a pause or an
       // unknown exit switches at once.
-      return this._exitTarget == InGameExitTarget.Unknown || this._exitTarget == InGameExitTarget.Pause || (this._exitTarget != InGameExitTarget.Lose ? (double) this.SecondsInCurrentState > 2.5 : (double) this.SecondsInCurrentState > 1.5);
+      return _exitTarget == InGameExitTarget.Unknown || _exitTarget == InGameExitTarget.Pause || (_exitTarget != InGameExitTarget.Lose ? SecondsInCurrentState > 2.5 : SecondsInCurrentState > 1.5);
     }
   }
 }
