@@ -140,7 +140,7 @@ namespace RobotLegionLib.InGame
             }
         }
 
-        #region OVERRIDEN ACTOR METHODS
+        #region OVERRIDDEN ACTOR METHODS
 
         public override void OnCreateByPool()
         {

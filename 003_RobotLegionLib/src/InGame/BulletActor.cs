@@ -305,13 +305,13 @@ public class HomingBulletActor : BulletActor
 
 public class BossBulletActor : HomingBulletActor
 {
-    private Vector2 _oPos;
+    private Vector2 _launchPosition;
     private float _dist;
     private BulletParameter _spiralBulletParameter;
     private BulletParameter _spreadBulletParameter;
     private BulletParameter _rocketBulletParameter;
 
-    private float _mult1, _mult2;
+    private float _swingRate, _swingWidth;
     private float _dir;
 
     private TextureRegion _spiralBulletTexture;
@@ -397,13 +397,13 @@ public class BossBulletActor : HomingBulletActor
     public override void OnAddToActorList()
     {
         base.OnAddToActorList();
-        _mult1 = 0.03f;
-        _mult2 = 50f;
+        _swingRate = 0.03f;
+        _swingWidth = 50f;
 
         _dist = 0f;
         // Spiral motion is measured from the launch point, so this must be recorded after Position
         // is set, when the bullet joins the list.
-        _oPos = Position;
+        _launchPosition = Position;
         // Only rockets home, whether the type is set before or after joining the list.
         HomingEnabled = (_bulletType == BossBulletType.Rocket);
     }
@@ -420,12 +420,12 @@ public class BossBulletActor : HomingBulletActor
                 // Sideways offset is cos(pi/2 + d*0.03)*50*dir, which equals -sin(d*0.03)*50*dir,
                 // so the bullet swings up to 50 units to each side about every 209 units of
                 // travel.
-                float y = (float)Math.Cos(MathHelper.PiOver2 + _dist * _mult1) * _mult2 * _dir;
+                float y = (float)Math.Cos(MathHelper.PiOver2 + _dist * _swingRate) * _swingWidth * _dir;
                 Vector2 spiraling = MathUtil.RotateVector2(new Vector2(_dist, y), MathUtil.Vector2ToRadians(_direction));
 
                 // Overrides the linear move done by the base Update; the out-of-level check there
                 // still used the position before this one.
-                Position = _oPos + spiraling;
+                Position = _launchPosition + spiraling;
             } break;
         }
     }

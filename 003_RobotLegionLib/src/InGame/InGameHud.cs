@@ -122,7 +122,7 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
 
         // Text sprites below are baked from this font into the texture library before packing.
         SpriteFont uiFont = RobotGlobals.FontCache.GetSpriteFont("InGame/InGameFont");
-        TextTextureWriter tw = new TextTextureWriter(BriririoEngineComponent.Instance.TextureLibrary);
+        TextTextureWriter textWriter = new TextTextureWriter(BriririoEngineComponent.Instance.TextureLibrary);
 
         // base _assetPackage
         textureLabelsToPack.Add(INGAME_HUD_BG);
@@ -133,30 +133,30 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
 
         // CreateTextSprite registers the texture under the label, and the label is then queued so
         // PackTextures includes it.
-        tw.CreateTextSprite(uiFont, INGAME_HUD_PLAYER_LABEL, INGAME_HUD_PLAYER_LABEL_TEXT);
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_PLAYER_LABEL, INGAME_HUD_PLAYER_LABEL_TEXT);
         textureLabelsToPack.Add(INGAME_HUD_PLAYER_LABEL);
-        tw.CreateTextSprite(uiFont, INGAME_HUD_PROGRESS_LABEL, INGAME_HUD_PROGRESS_LABEL_TEXT);
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_PROGRESS_LABEL, INGAME_HUD_PROGRESS_LABEL_TEXT);
         textureLabelsToPack.Add(INGAME_HUD_PROGRESS_LABEL);
 
         // cash label
-        tw.CreateTextSprite(uiFont, INGAME_HUD_CASH_LABEL, INGAME_HUD_CASH_LABEL_TEXT);
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_CASH_LABEL, INGAME_HUD_CASH_LABEL_TEXT);
         textureLabelsToPack.Add(INGAME_HUD_CASH_LABEL);
 
         // level target label
-        tw.CreateTextSprite(uiFont, BOSS_LABEL, BOSS_LABEL_TEXT);
+        textWriter.CreateTextSprite(uiFont, BOSS_LABEL, BOSS_LABEL_TEXT);
         textureLabelsToPack.Add(BOSS_LABEL);
 
         // counter sprites
-        tw.CreateTextSprite(uiFont, INGAME_HUD_BLANK, " ");
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_BLANK, " ");
         textureLabelsToPack.Add(INGAME_HUD_BLANK);
-        tw.CreateTextSprite(uiFont, INGAME_HUD_SEPERATOR, "/");
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_SEPERATOR, "/");
         textureLabelsToPack.Add(INGAME_HUD_SEPERATOR);
-        tw.CreateTextSprite(uiFont, INGAME_HUD_PERCENT, "%");
+        textWriter.CreateTextSprite(uiFont, INGAME_HUD_PERCENT, "%");
         textureLabelsToPack.Add(INGAME_HUD_PERCENT);
         // Ten digit textures, for example labels ending in 0 through 9, one per decimal digit.
         for (int i = 0; i < 10; i++)
         {
-            tw.CreateTextSprite(uiFont, INGAME_HUD_NUMBER + i.ToString(), i.ToString());
+            textWriter.CreateTextSprite(uiFont, INGAME_HUD_NUMBER + i.ToString(), i.ToString());
             textureLabelsToPack.Add(INGAME_HUD_NUMBER + i.ToString());
         }
 
@@ -223,17 +223,17 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
         if (isBossLevel)
         {
             // create boss bar hud
-            BossHealthbar bhb = new BossHealthbar();
+            BossHealthbar bossHealthbar = new BossHealthbar();
             // The boss bar receives a second texture region but no second meter, so it can swap
             // the look of the one bar.
-            bhb.Initialize(CreateHudSprite(INGAME_BOSS_BG, BOSS_BG_POS, 0.5f),
+            bossHealthbar.Initialize(CreateHudSprite(INGAME_BOSS_BG, BOSS_BG_POS, 0.5f),
                 CreateHudMeter(BOSS_HUD_HEALTHBAR, BOSS_HUD_HEALTHBAR_POS, 1f, 0.45f, BOSS_HUD_METER_WIDTH),
                 BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(BOSS_HUD_HEALTHBAR2),
                 CreateHudSprite(BOSS_LABEL, BOSS_HP_LABEL_POS, 0.45f),
                 CreateHudCounter("BossHealthCounter", BOSS_HP_COUNTER_POS, 3),
                 CreateHudSprite(INGAME_HUD_PERCENT, BOSS_HP_PERCENT_POS, 0.45f));
 
-            enemySpawner.SetBossHealthbar(bhb);
+            enemySpawner.SetBossHealthbar(bossHealthbar);
         }
 
         // Everything starts hidden, so Show must be called once play should display the HUD.
@@ -295,10 +295,10 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
     {
         // Each actor is taken out of both the HUD index and the actor list, since creation added
         // it to both.
-        foreach (SpriteActor sa in _spriteActors)
+        foreach (SpriteActor spriteActor in _spriteActors)
         {
-            BriririoEngineComponent.Instance.HudSpriteIndex.RemoveItem(sa.SpriteData);
-            RobotGlobals.InGameMain.ActorList.RemoveActor(sa);
+            BriririoEngineComponent.Instance.HudSpriteIndex.RemoveItem(spriteActor.SpriteData);
+            RobotGlobals.InGameMain.ActorList.RemoveActor(spriteActor);
         }
         _spriteActors.Clear();
 
@@ -328,9 +328,9 @@ public const string INGAME_HUD_PLAYER_LABEL = "InGameHud.PlayerLabel";
     /// </summary>
     private void ChangeVisibility(bool visibility)
     {
-        foreach (SpriteActor sa in _spriteActors)
+        foreach (SpriteActor spriteActor in _spriteActors)
         {
-            sa.SpriteData.Visibility = visibility;
+            spriteActor.SpriteData.Visibility = visibility;
         }
         foreach (SpriteRenderingData s in _sprites)
         {

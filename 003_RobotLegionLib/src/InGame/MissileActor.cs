@@ -67,12 +67,12 @@ namespace RobotLegionLib.InGame {
 		
 		protected override float CalculateTimeToImpact() {
 			float depthDifference = Math.Abs(this.Depth - _targetShip.Depth);
-			float depthDifferenceFJ = Math.Abs(_targetShip.DepthMovePerSecond() - DEPTH_MOVE_SPEED_PER_SECOND);
+			float relativeDepthSpeed = Math.Abs(_targetShip.DepthMovePerSecond() - DEPTH_MOVE_SPEED_PER_SECOND);
 			// Time to close the depth gap at the relative speed; e.g. a gap of 60 at relative
 			// speed 20 gives 3 s. Equal speeds never close it, so the base flight time is used.
-			if (depthDifferenceFJ == 0.0f)
+			if (relativeDepthSpeed == 0.0f)
 				return base.CalculateTimeToImpact();
-			return depthDifference / depthDifferenceFJ;
+			return depthDifference / relativeDepthSpeed;
 		}
 		
 		public override void Update(float deltaSeconds) {

@@ -15,12 +15,12 @@ namespace RobotLegionLib.InGame {
 		private const float TARGETING_RADIUS_SQUARED = TARGETING_RADIUS * TARGETING_RADIUS;
 		private const float LOCKON_POINTS_PER_SECOND = 6.0f;
 			
-		private AssetPackage _asssetPackage;
+		private AssetPackage _assetPackage;
 		private PlayerShipActor _playerShip;
 		
 		public PlayerReticuleActor(AssetPackage assetPackage, PlayerShipActor playerShip) 
 			: base("PlayerReticule") {
-			_asssetPackage = assetPackage;
+			_assetPackage = assetPackage;
 			_playerShip = playerShip;
 		}
 		

@@ -68,9 +68,9 @@ namespace RobotLegionLib.Scene
         /// </summary>
         protected void CreateLevelIntroActor(SpriteRenderingData spriteData, Vector2 position, string behaviorName, Color spriteColor, bool visibility)
         {
-            LevelIntroMainActor dude = new LevelIntroMainActor();
+            LevelIntroMainActor introActor = new LevelIntroMainActor();
 
-            SetupAnimatedSpriteActor(dude, spriteData, position, behaviorName, spriteColor, visibility);
+            SetupAnimatedSpriteActor(introActor, spriteData, position, behaviorName, spriteColor, visibility);
         }
 
         protected override void OnDeactivated()
