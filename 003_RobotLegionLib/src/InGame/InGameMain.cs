@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
+using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Asset;
 using PrivaLix.Animation;
@@ -64,7 +65,7 @@ namespace RobotLegionLib.InGame
 			// it is reused across levels.
 			_actorList = new ActorList(256);
             _sequenceUpdater = new SequenceUpdater(512);
-            _sequenceUpdater.TextureLibrary = PrivaLix.BriririoEngineComponent.Instance.TextureLibrary;
+            _sequenceUpdater.TextureLibrary = BriririoEngineComponent.Instance.TextureLibrary;
 
             _battlefield = new Battlefield(800, 600, 800, 600);
 
@@ -158,18 +159,18 @@ namespace RobotLegionLib.InGame
 		public void StartLoad()
 		{
             ScreenLogComponent.AddLog("StartLoad");
-            PrivaLix.BriririoEngineComponent.Instance.ContentLoader.Load<AssetPackage>("InGame/InGameAssets", OnInGameAssetLoad);
+            BriririoEngineComponent.Instance.ContentLoader.Load<AssetPackage>("InGame/InGameAssets", OnInGameAssetLoad);
 		}
 
         private void OnInGameAssetLoad(string assetPath, AssetPackage assetPackage)
         {
             List<TextureRegion> inGameTex = assetPackage.GetAsset<List<TextureRegion>>("InGameTextures");
-            PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.AddTextureRegionList(inGameTex);
+            BriririoEngineComponent.Instance.TextureLibrary.AddTextureRegionList(inGameTex);
 
             _inGameAssets = assetPackage;
 
 			// Start load for chosen in game level
-			PrivaLix.BriririoEngineComponent.Instance.ContentLoader.Load<AssetPackage>("Level/LevelAssets" + SelectedLevel, OnLevelAssetLoad);
+			BriririoEngineComponent.Instance.ContentLoader.Load<AssetPackage>("Level/LevelAssets" + SelectedLevel, OnLevelAssetLoad);
         }
 
         private void OnLevelAssetLoad(string assetPath, AssetPackage assetPackage)
@@ -187,7 +188,7 @@ namespace RobotLegionLib.InGame
         public bool IsLoadComplete()
         {
             return (_inGameAssets != null) &&
-                   (!PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.IsLoadingTextures()) &&
+                   (!BriririoEngineComponent.Instance.TextureLibrary.IsLoadingTextures()) &&
                    (_enemySpawner != null);
         }
 
@@ -384,11 +385,11 @@ namespace RobotLegionLib.InGame
         {
             _rearBackgroundSprite = SpriteRenderingData.Create(
 				SpatialItemType.Static,
-                PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("BgBack"),
+                BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("BgBack"),
                 Vector2.Zero,
                 1.0f,
                 1.0f);
-            PrivaLix.BriririoEngineComponent.Instance.RearHudSpriteIndex.AddItem(_rearBackgroundSprite);
+            BriririoEngineComponent.Instance.RearHudSpriteIndex.AddItem(_rearBackgroundSprite);
 
 			// Only one battlefield sprite goes in this list. The rear sprite is tracked separately
 			// because it lives in a different index.
@@ -396,20 +397,20 @@ namespace RobotLegionLib.InGame
 
 			SpriteRenderingData sprite = SpriteRenderingData.Create(
 				SpatialItemType.Static,
-				PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Battlefield"),
+				BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("Battlefield"),
 				Vector2.Zero,
 				1.0f,
 				1.0f);
-			PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.AddItem(sprite);
+			BriririoEngineComponent.Instance.SpriteIndex.AddItem(sprite);
 			_backgroundSprites.Add(sprite);
 		}
 		
 		void DestroyBackground()
 		{
-            PrivaLix.BriririoEngineComponent.Instance.RearHudSpriteIndex.RemoveItem(_rearBackgroundSprite);
+            BriririoEngineComponent.Instance.RearHudSpriteIndex.RemoveItem(_rearBackgroundSprite);
 			foreach (SpriteRenderingData sprite in _backgroundSprites)
 			{
-				PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(sprite);
+				BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(sprite);
 			}
 			_backgroundSprites.Clear();
 		}

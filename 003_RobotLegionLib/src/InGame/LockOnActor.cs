@@ -43,11 +43,11 @@ namespace RobotLegionLib.InGame {
 		
 		public virtual void OnCreateByPool() {
 			SpriteRenderingData sprData = SpriteRenderingData.Create(SpatialItemType.SOLID_COLLIDABLE, 
-				PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("ReticuleSquareYellow"),
+				BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("ReticuleSquareYellow"),
 				Vector2.Zero, 1.0f, 0);
 			SetSpriteData(sprData);
 			
-			PrivaLix.Actor.BehaviorNode behavior = _assetPackage.GetAssetCopy<PrivaLix.Actor.BehaviorNode>("ReticuleBehavior");
+			BehaviorNode behavior = _assetPackage.GetAssetCopy<BehaviorNode>("ReticuleBehavior");
 			behavior.InstantiateSequencesFromAssetLinks(this, ItanoGlobals.InGameMain.SequenceUpdater, _assetPackage);
 			this.SetBehavior(behavior);
 		}
@@ -58,7 +58,7 @@ namespace RobotLegionLib.InGame {
 		}
 		
 		public override void OnAddToActorList() {
-			PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.AddItem(this.SpriteData);
+			BriririoEngineComponent.Instance.SpriteIndex.AddItem(this.SpriteData);
 			base.OnAddToActorList();
 			// Processing the change immediately hides the marker before its first frame is drawn.
 			RequestStateChange(INACTIVE);
@@ -66,7 +66,7 @@ namespace RobotLegionLib.InGame {
 		}
 		
 		public override void OnRemoveFromActorList() {
-			PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(this.SpriteData);
+			BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(this.SpriteData);
 			base.OnRemoveFromActorList();
 		}
 

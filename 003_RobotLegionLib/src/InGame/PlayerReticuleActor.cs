@@ -1,3 +1,4 @@
+using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Asset;
 using PrivaLix.Collision;
@@ -26,7 +27,7 @@ namespace RobotLegionLib.InGame {
 		
 		public virtual void OnCreateByPool() {
 			SpriteRenderingData sprData = SpriteRenderingData.Create(SpatialItemType.SOLID_COLLIDABLE, 
-				PrivaLix.BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("PlayerReticule"),
+				BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion("PlayerReticule"),
 				Vector2.Zero, 1.0f, 0);
 			SetSpriteData(sprData);
 		}
@@ -36,13 +37,13 @@ namespace RobotLegionLib.InGame {
 		}
 		
 		public override void OnAddToActorList() {
-			PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.AddItem(this.SpriteData);
+			BriririoEngineComponent.Instance.SpriteIndex.AddItem(this.SpriteData);
 			base.OnAddToActorList();
 		}
 		
 		public override void OnRemoveFromActorList() {
 			base.OnRemoveFromActorList();
-			PrivaLix.BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(this.SpriteData);
+			BriririoEngineComponent.Instance.SpriteIndex.RemoveItem(this.SpriteData);
 		}
 		
 		

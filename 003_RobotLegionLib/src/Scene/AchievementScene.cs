@@ -3,6 +3,7 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
+using PrivaLix;
 using PrivaLix.Actor;
 using PrivaLix.Misc;
 using PrivaLix.Spatial;
@@ -47,7 +48,7 @@ namespace RobotLegionLib.Scene
 			
 			// The list of achievement types sets the grid size, and each type needs an "Icon_"
 			// texture named after it.
-			Array achievementTypes = PrivaLix.Misc.EnumUtil.GetValues(typeof(RobotAchievementType));
+			Array achievementTypes = EnumUtil.GetValues(typeof(RobotAchievementType));
 
 			// Layout buttons in a grid.
 			int BUTTON_COLUMNS = 3;
@@ -74,7 +75,7 @@ namespace RobotLegionLib.Scene
                 string descStr = RobotGlobals.Achievements.GetDescription(typeStr);
 
                 // Wrap lines
-                descStr = PrivaLix.Misc.StringUtil.WrapString(achievementDescFont, descStr, buttonSize.X * 0.85f);
+                descStr = StringUtil.WrapString(achievementDescFont, descStr, buttonSize.X * 0.85f);
 
 				// The X factor of 0.5 positions each button by its centre, half a step in from the
 				// row's left edge.
@@ -121,12 +122,12 @@ namespace RobotLegionLib.Scene
 
         protected override void UpdateActivated(float deltaSeconds)
         {
-			if (PrivaLix.BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "MenuCancel"))
+			if (BriririoEngineComponent.Instance.InputMap.IsButtonPressed(RobotGlobals.MainControllerIndex, "MenuCancel"))
 			{
-				RobotLegionLib.Sound.SoundSystem.Play(RobotLegionLib.Sound.SoundDefs.undo);
+				SoundSystem.Play(SoundDefs.undo);
                 // Goes back to the pause menu while a level is running, otherwise to the main
                 // menu.
-                PrivaLix.BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet(RobotGlobals.InGameMain.IsStarted ? "Pause" : "MainMenu");
+                BriririoEngineComponent.Instance.SceneManager.SetCurrentSceneSet(RobotGlobals.InGameMain.IsStarted ? "Pause" : "MainMenu");
 			}
         }
 	}

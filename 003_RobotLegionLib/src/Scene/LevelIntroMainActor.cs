@@ -22,16 +22,16 @@ namespace RobotLegionLib.Scene
         /// </summary>
         public void PlayQuickSwooshSound()
         {
-            RobotLegionLib.Sound.SoundSystem.Play(RobotLegionLib.Sound.SoundDefs.quick_swoosh);
+            SoundSystem.Play(SoundDefs.quick_swoosh);
         }
         public void PlaySwooshSound()
         {
-            RobotLegionLib.Sound.SoundSystem.Play(RobotLegionLib.Sound.SoundDefs.swoosh);
+            SoundSystem.Play(SoundDefs.swoosh);
         }
 
         public void PlaySwooshOutSound()
         {
-            RobotLegionLib.Sound.SoundSystem.Play(RobotLegionLib.Sound.SoundDefs.swoosh_out);
+            SoundSystem.Play(SoundDefs.swoosh_out);
         }
 
     }
