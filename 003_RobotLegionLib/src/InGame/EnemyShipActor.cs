@@ -285,9 +285,9 @@ namespace RobotLegionLib.InGame {
 			_movementDirection.Y = (float)Math.Sin(_trigTimer * _sinSpeedFactorY);
 			// At the screen edges the weave is overridden to push the ship back inside ±400 ×
 			// ±300.
-			if ((SpriteData.Position.X > 400f)) {
+			if ((SpriteData.Position.X > ATTACK_AREA_WIDTH)) {
 				_movementDirection.X = -1f;
-			} else if ((SpriteData.Position.X < (-400f))) {
+			} else if ((SpriteData.Position.X < (-ATTACK_AREA_WIDTH))) {
 				_movementDirection.X = 1f;
 			}
 			if ((SpriteData.Position.Y > ATTACK_AREA_HEIGHT)) {
@@ -296,7 +296,7 @@ namespace RobotLegionLib.InGame {
 				// cannot also apply.
 				return;
 			}
-			if ((SpriteData.Position.Y < (-300f))) {
+			if ((SpriteData.Position.Y < (-ATTACK_AREA_HEIGHT))) {
 				_movementDirection.Y = 1f;
 			}
 		}
