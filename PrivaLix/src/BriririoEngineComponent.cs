@@ -154,8 +154,8 @@ namespace PrivaLix
 			_engineConfiguration = engineConfiguration;
 
 			// Force the window size to 1280x720.
-			graphics.PreferredBackBufferWidth = 1280;
-			graphics.PreferredBackBufferHeight = 720;
+			graphics.PreferredBackBufferWidth = Camera.DEFAULT_VIEWPORT_WIDTH;
+			graphics.PreferredBackBufferHeight = Camera.DEFAULT_VIEWPORT_HEIGHT;
 
 			// Let Update() calls run at a variable time step
 			game.IsFixedTimeStep = false;
