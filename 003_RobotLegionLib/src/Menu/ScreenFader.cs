@@ -56,7 +56,7 @@ namespace RobotLegionLib.Menu
         {
             TextureRegion faderTexture = BriririoEngineComponent.Instance.TextureLibrary.GetTextureRegion(FADER_QUAD);
             // Stretches the texture to a 1280x720 screen whatever its pixel size.
-            Vector2 relativeScale = new Vector2(1280f / faderTexture.Texture.Width, 720f / faderTexture.Texture.Height);
+            Vector2 relativeScale = new Vector2((float)Camera.DEFAULT_VIEWPORT_WIDTH / faderTexture.Texture.Width, (float)Camera.DEFAULT_VIEWPORT_HEIGHT / faderTexture.Texture.Height);
 
             _faderQuad = SpriteRenderingData.Create(SpatialItemType.Static, faderTexture, Vector2.Zero, relativeScale, 0.15f);
             BriririoEngineComponent.Instance.HudSpriteIndex.AddItem(_faderQuad);

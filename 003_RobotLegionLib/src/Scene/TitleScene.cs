@@ -37,7 +37,7 @@ namespace RobotLegionLib.Scene
       SpriteRenderingData flashSprite = CreateHudSprite("ScreenFlash", Vector2.Zero, 0.050000004f, SpatialItemType.Dynamic);
       // Stretches the flash sprite to cover a 1280x720 screen; for a 64x64 texture the scale is 20
       // by 11.25.
-      flashSprite.Scale = new Vector2(1280f / flashSprite.Size.X, 720f / flashSprite.Size.Y);
+      flashSprite.Scale = new Vector2(Camera.DEFAULT_VIEWPORT_WIDTH / flashSprite.Size.X, Camera.DEFAULT_VIEWPORT_HEIGHT / flashSprite.Size.Y);
       SpriteRenderingData pressStartSprite = CreateTextSprite(spriteFont, "Press Start", Vector2.Zero, 0.55f, SpatialItemType.Dynamic, Color.White, Vector2.Zero);
       // The black copy at depth 0.551 sits just behind the white text at 0.55 and is offset three
       // pixels to read as a drop shadow.
