@@ -14,12 +14,12 @@ namespace PrivaLix.Sprite
 {
 	/// <summary>
     /// Performs sprite rending assuming the availability of a spatial index and a set of 
-    /// command line objects with complete data.
+    /// sprite rendering data objects with complete data.
 	/// </summary>
     public class SpriteRenderer 
     {
         /// <summary>
-        /// The underlying framework spritebatch utilized to skeletonize a rendering model.
+        /// The underlying framework SpriteBatch that draws the sprites.
         /// </summary>
         private SpriteBatch _spriteBatch;
 
@@ -48,8 +48,8 @@ namespace PrivaLix.Sprite
 
         /// <summary>
         /// List of raw results yielded from the rendering query retrieved from
-        /// the spatial index.  This list is re-used rather than regarding from
-        /// a list to reduce overhead and garbage.
+        /// the spatial index.  This list is re-used rather than reallocated
+        /// to reduce overhead and garbage.
         /// </summary>
         private List<SpatialItem> _spriteToDrawList;
 
@@ -201,7 +201,7 @@ namespace PrivaLix.Sprite
         }
 
         /// <summary>
-        /// Sets up the camera list utilize to render the scene.
+        /// Sets up the camera list used to render the scene.
         /// </summary>
         private void SetupCameraList(int viewportWidth, int viewportHeight)
         {
